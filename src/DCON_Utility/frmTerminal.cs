@@ -858,13 +858,13 @@ namespace DCON_Utility {
         }
 
         /// <summary>
-        /// Replaces a control's text when its trimmed text equals an entry in gIO.uiName, using
+        /// Replaces a control's text when its trimmed text equals an entry in tIO.uiName, using
         /// uiValue at the same position. The two lists must stay parallel, and the first match
         /// wins.
         /// </summary>
         private void LoadUIText() {
             int l = 0;
-            Document.LoadUIText(ref gIO);
+            Document.LoadUIText(ref tIO);
             try {
                 foreach (Control c in Controls) {
                     // ComboBox, TextBox and ListBox contents are never translated, and inside tab
@@ -875,9 +875,9 @@ namespace DCON_Utility {
                             ListView v = (ListView)c;
                             for (int k = 0; k < v.Columns.Count; k++) {
                                 l = 0;
-                                foreach (string q in gIO.uiName) {
+                                foreach (string q in tIO.uiName) {
                                     if (v.Columns[k].Text.Trim() == q) {
-                                        v.Columns[k].Text = gIO.uiValue[l];
+                                        v.Columns[k].Text = tIO.uiValue[l];
                                         break;
                                     }
                                     l++;
@@ -888,9 +888,9 @@ namespace DCON_Utility {
                             TabControl tc = (TabControl)c;
                             for (int m = 0; m < tc.TabPages.Count; m++) {
                                 l = 0;
-                                foreach (string s in gIO.uiName) {
+                                foreach (string s in tIO.uiName) {
                                     if (tc.TabPages[m].Text.Trim() == s) {
-                                        tc.TabPages[m].Text = gIO.uiValue[l];
+                                        tc.TabPages[m].Text = tIO.uiValue[l];
                                         break;
                                     }
                                     l++;
@@ -901,9 +901,9 @@ namespace DCON_Utility {
                                             ListView v2 = (ListView)c2;
                                             for (int k = 0; k < v2.Columns.Count; k++) {
                                                 l = 0;
-                                                foreach (string n in gIO.uiName) {
+                                                foreach (string n in tIO.uiName) {
                                                     if (v2.Columns[k].Text.Trim() == n) {
-                                                        v2.Columns[k].Text = gIO.uiValue[l];
+                                                        v2.Columns[k].Text = tIO.uiValue[l];
                                                         break;
                                                     }
                                                     l++;
@@ -914,9 +914,9 @@ namespace DCON_Utility {
                                             TabControl tc2 = (TabControl)c2;
                                             for (int j = 0; j < tc2.TabPages.Count; j++) {
                                                 l = 0;
-                                                foreach (string t in gIO.uiName) {
+                                                foreach (string t in tIO.uiName) {
                                                     if (tc2.TabPages[j].Text.Trim() == t) {
-                                                        tc2.TabPages[j].Text = gIO.uiValue[l];
+                                                        tc2.TabPages[j].Text = tIO.uiValue[l];
                                                         break;
                                                     }
                                                     l++;
@@ -927,9 +927,9 @@ namespace DCON_Utility {
                                                             ListView v3 = (ListView)c3;
                                                             for (int k = 0; k < v3.Columns.Count; k++) {
                                                                 l = 0;
-                                                                foreach (string o in gIO.uiName) {
+                                                                foreach (string o in tIO.uiName) {
                                                                     if (v3.Columns[k].Text.Trim() == o) {
-                                                                        v3.Columns[k].Text = gIO.uiValue[l];
+                                                                        v3.Columns[k].Text = tIO.uiValue[l];
                                                                         break;
                                                                     }
                                                                     l++;
@@ -938,9 +938,9 @@ namespace DCON_Utility {
                                                         }
                                                         else {
                                                             l = 0;
-                                                            foreach (string r in gIO.uiName) {
+                                                            foreach (string r in tIO.uiName) {
                                                                 if (c3.Text.Trim() == r) {
-                                                                    c3.Text = gIO.uiValue[l];
+                                                                    c3.Text = tIO.uiValue[l];
                                                                     break;
                                                                 }
                                                                 l++;
@@ -952,9 +952,9 @@ namespace DCON_Utility {
                                         }
                                         else {
                                             l = 0;
-                                            foreach (string r in gIO.uiName) {
+                                            foreach (string r in tIO.uiName) {
                                                 if (c2.Text.Trim() == r) {
-                                                    c2.Text = gIO.uiValue[l];
+                                                    c2.Text = tIO.uiValue[l];
                                                     break;
                                                 }
                                                 l++;
@@ -966,9 +966,9 @@ namespace DCON_Utility {
                         }
                         else if (!(c is ListBox)) {
                             l = 0;
-                            foreach (string s in gIO.uiName) {
+                            foreach (string s in tIO.uiName) {
                                 if (c.Text.Trim() == s) {
-                                    c.Text = gIO.uiValue[l];
+                                    c.Text = tIO.uiValue[l];
                                     break;
                                 }
                                 l++;
@@ -1000,7 +1000,7 @@ namespace DCON_Utility {
                                 string s = v.Columns[k].Text.Trim();
                                 uiName = s;
                                 uiText = s.Trim();
-                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                Document.AddUITextToIO(uiName, uiText, tIO);
                             }
                         }
                         else if (c is TabControl) {
@@ -1008,7 +1008,7 @@ namespace DCON_Utility {
                             for (int m = 0; m < tc.TabPages.Count; m++) {
                                 uiName = tc.TabPages[m].Name.Trim();
                                 uiText = tc.TabPages[m].Text.Trim();
-                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                Document.AddUITextToIO(uiName, uiText, tIO);
                                 foreach (Control c2 in tc.TabPages[m].Controls) {
                                     if (!(c2 is ComboBox) && !(c2 is TextBox) && !(c2 is NumericUpDown) && !(c2 is ListBox)) {
                                         if (c2 is ListView) {
@@ -1017,7 +1017,7 @@ namespace DCON_Utility {
                                                 string s = v2.Columns[k].Text.Trim();
                                                 uiName = s;
                                                 uiText = s.Trim();
-                                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                                Document.AddUITextToIO(uiName, uiText, tIO);
                                             }
                                         }
                                         else if (c2 is TabControl) {
@@ -1025,7 +1025,7 @@ namespace DCON_Utility {
                                             for (int j = 0; j < tc2.TabPages.Count; j++) {
                                                 uiName = tc2.TabPages[j].Name.Trim();
                                                 uiText = tc2.TabPages[j].Text.Trim();
-                                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                                Document.AddUITextToIO(uiName, uiText, tIO);
                                                 foreach (Control c3 in tc2.TabPages[j].Controls) {
                                                     if (!(c3 is ComboBox) && !(c3 is TextBox) && !(c3 is NumericUpDown) && !(c3 is ListBox)) {
                                                         if (c3 is ListView) {
@@ -1034,14 +1034,14 @@ namespace DCON_Utility {
                                                                 string s = v3.Columns[k].Text.Trim();
                                                                 uiName = s;
                                                                 uiText = s.Trim();
-                                                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                                                Document.AddUITextToIO(uiName, uiText, tIO);
                                                             }
                                                         }
                                                         else {
                                                             uiName = c3.Name.Trim();
                                                             uiText = c3.Text.Trim();
                                                             if (uiText != "" && uiText != null)
-                                                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                                                Document.AddUITextToIO(uiName, uiText, tIO);
                                                         }
                                                     }
                                                 }
@@ -1051,7 +1051,7 @@ namespace DCON_Utility {
                                             uiName = c2.Name.Trim();
                                             uiText = c2.Text.Trim();
                                             if (uiText != "" && uiText != null)
-                                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                                Document.AddUITextToIO(uiName, uiText, tIO);
                                         }
                                     }
                                 }
@@ -1061,7 +1061,7 @@ namespace DCON_Utility {
                             uiName = c.Name.Trim();
                             uiText = c.Text.Trim();
                             if (uiText != "" && uiText != null)
-                                Document.AddUITextToIO(uiName, uiText, gIO);
+                                Document.AddUITextToIO(uiName, uiText, tIO);
                         }
                     }
                 }
