@@ -75,7 +75,7 @@ namespace DCON_Utility
 			List<string> savedCmdList = new List<string>();
 
 			//set offline IO config from configure INI file
-			string[] nArray = file.Split('\\');
+			string[] nArray = file.Split('\\', '/');
 			string modFile = nArray[nArray.Length - 1];
 
 			//modFile folder+\config\+modFile.dat

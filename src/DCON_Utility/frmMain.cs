@@ -572,8 +572,8 @@ namespace DCON_Utility
                             String[] filePath;
                             String[] fileName;
                             string fPath = svDlg.FileName;
-                            filePath = fPath.Split('\\');
-                            // The chosen path must contain at least one backslash, or nothing is
+                            filePath = fPath.Split('\\', '/');
+                            // The chosen path must contain at least one separator, or nothing is
                             // saved.
                             if (filePath.Length > 1)
                             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LANNOTRA;
@@ -54,6 +55,37 @@ namespace DCON_Utility.Tests
         public static object Call(object form, string method, params object[] args)
         {
             return form.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        /// <summary>
+        /// Answers the dialogs that open while a form works: a comment dialog with OK, a message
+        /// box by closing it. The message boxes' captions and texts are kept in Messages.
+        /// </summary>
+        public static System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+        private static Timer answerer;
+
+        public static void AnswerDialogs()
+        {
+            Messages.Clear();
+            if (answerer != null)
+                return;
+            answerer = new Timer();
+            answerer.Interval = 100;
+            answerer.Tick += delegate
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (f is frmDesc)
+                        ((Button)Get(f, "btnSaveAs")).PerformClick();
+                    else if (f.GetType().Name == "MessageBoxForm")
+                    {
+                        FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                        Messages.Add(f.Text + ": " + (text == null ? "" : text.GetValue(f)));
+                        f.Close();
+                    }
+                }
+            };
+            answerer.Start();
         }
 
         /// <summary>Lets the forms' timers and events run for a while.</summary>
