@@ -410,7 +410,7 @@ namespace DCON_Utility
 			Document.LoadUIText(ref gIO);
 			try
 			{			
-				foreach(Control ctrl in this.Controls)
+				foreach(Control ctrl in this.panel1.Controls)
 				{
 					if(ctrl is ComboBox || ctrl is TextBox)
 					{
@@ -583,7 +583,7 @@ namespace DCON_Utility
 
 			try
 			{		
-				foreach(Control ctrl in this.Controls)
+				foreach(Control ctrl in this.panel1.Controls)
 				{
 					if(ctrl is ComboBox || ctrl is TextBox)
 					{

@@ -1,0 +1,58 @@
+using System.Linq;
+using System.Windows.Forms;
+using LANNOTRA;
+using Xunit;
+
+namespace DCON_Utility.Tests
+{
+    /// <summary>Module plug-ins opened from frmMain's list, polled by its timer and removed again.</summary>
+    [Collection("App")]
+    public class PluginTests
+    {
+        private static void SelectRow(frmMain main, string id)
+        {
+            ListView list = (ListView)App.Get(main, "lstV");
+            list.SelectedItems.Clear();
+            list.Items.Cast<ListViewItem>().Single(i => i.Text == id).Selected = true;
+        }
+
+        private static string[] Values(IPlugin plug)
+        {
+            return ((ListBox)App.Get(plug, "lstValues")).Items.Cast<object>().Select(i => i.ToString()).ToArray();
+        }
+
+        [Fact]
+        public void SelectedModulesOpenTheirPluginsWhichArePolledInTurnAndRemovedWhenClosed()
+        {
+            App.Fresh();
+            App.AnswerDialogs();
+            frmMain main = new frmMain();
+            main.Show();
+            SearchTests.Options(1, 3, false, false);
+            SearchTests.Search(main, 1);
+
+            SelectRow(main, "7017");
+            SelectRow(main, "7060");
+            Assert.Equal(2, Utility.objList.Count);
+            App.Pump(2500);
+            IPlugin first = Utility.objList[0], second = Utility.objList[1];
+            Assert.Equal(8, Values(first).Length);
+            Assert.StartsWith("Channel 0: ", Values(first)[0]);
+            Assert.Equal(4, Values(second).Length);
+            string[] before = Values(first);
+            App.Pump(2500);
+            Assert.NotEqual(before, Values(first));
+
+            SearchTests.Click(main, "remoteconfig");
+            Assert.Contains(App.Messages, m => m.Contains("Please close all activated form"));
+            SelectRow(main, "7012");
+            Assert.Contains(App.Messages, m => m.Contains("Does not support 7012 Configuration function"));
+
+            ((Form)first).Close();
+            App.Pump(1500);
+            Assert.Equal(new[] { second }, Utility.objList.ToArray());
+            main.Close();
+            Assert.True(second.CanShutDown());
+        }
+    }
+}
