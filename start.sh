@@ -1,7 +1,8 @@
 #!/bin/sh
 # Builds everything, starts ModuleSim (the modules of stubs/ports.ini) and the program under Mono.
 #   ./start.sh             the program as on a desktop
-#   ./start.sh controller  the program as the stand-in controller of stubs/controller.ini
+#   ./start.sh controller [NAME]  the program as the stand-in controller of stubs/controller.ini,
+#                                 named NAME (e.g. WP5231) when given
 # ModuleSim ends when the program ends.
 set -e
 cd "$(dirname "$0")"
@@ -11,7 +12,7 @@ CONTROLLER=
 rm -f "$OUT/system/controller.ini"
 if [ "$1" = controller ]; then
     CONTROLLER=stubs/controller.ini
-    cp "$CONTROLLER" "$OUT/system/controller.ini"
+    sed "s/^name=.*/name=${2:-WP8000}/" "$CONTROLLER" > "$OUT/system/controller.ini"
 fi
 mono stubs/ModuleSim/bin/Debug/net48/ModuleSim.exe stubs/ports.ini $CONTROLLER &
 SIM=$!

@@ -36,7 +36,7 @@ namespace LANNOTRA
             pacCOM com = IOAPI.GetPacCOM(port);
             backplaneCom = com != null && com.isBackplaneCOM;
             xvCom = com != null && com.xVBoard;
-            sOption = LoadSearchOption(port);
+            sOption = LoadSearchOption(port, backplaneCom);
         }
 
         public bool Open()
@@ -64,7 +64,8 @@ namespace LANNOTRA
         }
 
         #region search options
-        private static SearchComportOption LoadSearchOption(short port)
+        /// <summary>The port's stored options; a backplane's slots and its one line setting by default.</summary>
+        private static SearchComportOption LoadSearchOption(short port, bool backplane)
         {
             SearchComportOption o = new SearchComportOption();
             o.portNumber = port;
@@ -72,7 +73,10 @@ namespace LANNOTRA
             if (Document.GetSetting(section, "Start") == null)
             {
                 o.baudrate.Add(10);
-                o.baudrate.Add(6);
+                if (backplane)
+                    o.endAddress = (short)Platform.GetSlotCount();
+                else
+                    o.baudrate.Add(6);
                 return o;
             }
             o.startAddress = Convert.ToInt16(Document.GetSetting(section, "Start"));

@@ -189,7 +189,7 @@ namespace ModuleSim
             if (!ctrl.TryGetValue("Controller", out var c))
                 throw new InvalidDataException("no [Controller] section in " + controllerIni);
             string bp = Get(c, "backplane");
-            if (string.IsNullOrEmpty(bp) || bp == "0")
+            if (string.IsNullOrEmpty(bp))
                 return;
             int bpNum = int.Parse(bp);
             if (!addresses.ContainsKey(bpNum))

@@ -100,7 +100,7 @@ namespace DCON_Utility.Tests
             Utility.Init();
             frmComportOption dialog = new frmComportOption();
             dialog.Show();
-            ((ComboBox)App.Get(dialog, "cboComport")).SelectedIndex = 1;
+            ((ComboBox)App.Get(dialog, "cboComport")).SelectedItem = "COM2";
             ((TextBox)App.Get(dialog, "txtEnd")).Text = "7";
             ((CheckBox)App.Get(dialog, "baud9")).Checked = true;
             ((CheckBox)App.Get(dialog, "rtu")).Checked = true;
