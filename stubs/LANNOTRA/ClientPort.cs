@@ -123,7 +123,10 @@ namespace LANNOTRA
         #endregion
 
         #region search
-        /// <summary>Starts searching the port on a background thread; false, with errStr, when it can't.</summary>
+        /// <summary>
+        /// Starts searching the port on a background thread, which closes the port at its end;
+        /// false, with errStr, when it can't.
+        /// </summary>
         public bool StartSearch()
         {
             if (searchFlag)
@@ -268,6 +271,7 @@ namespace LANNOTRA
             }
             finally
             {
+                Close();
                 searchFlag = false;
                 EventCenter.SearchDone();
             }
