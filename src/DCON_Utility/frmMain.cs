@@ -2926,9 +2926,9 @@ namespace DCON_Utility
             //Remove all plug-in memory
             if (Utility.objList.Count > 0)
             {
-                for (int i = 0; i < Utility.objList.Count; i++)
+                for (int i = Utility.objList.Count - 1; i >= 0; i--)
                 {
-                    IPlugin plugObj = (IPlugin)Utility.objList[updateIndex];
+                    IPlugin plugObj = (IPlugin)Utility.objList[i];
                     CIO io = plugObj.GetIO();
                     if (io.usePort == currentPort.portNum)
                     {

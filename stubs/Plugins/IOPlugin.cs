@@ -60,6 +60,8 @@ namespace LANNOTRA
             CmdDebug p = new CmdDebug(string.Empty);
             short readCnt = 0, wT = 0, res = -1;
             string values = string.Empty;
+            if (io.slotLocate >= 0 && !io.module.ru87K)
+                Platform.ChangeToSlot((byte)io.slotLocate);
             if (IOAPI.uart_Open(io.usePort, Var.BaudRateSelection[io.useBaudrate], (byte)io.useDataBit, (byte)io.useParity, (byte)io.useStopBit) == 0)
             {
                 if (io.useProtocol == 0)

@@ -22,7 +22,7 @@ namespace DCON_Utility.Tests
         }
 
         [Fact]
-        public void SelectedModulesOpenTheirPluginsWhichArePolledInTurnAndRemovedWhenClosed()
+        public void SelectedModulesOpenTheirPluginsWhichArePolledInTurnAndRemovedWhenClosedOrSearched()
         {
             App.Fresh();
             App.AnswerDialogs();
@@ -51,8 +51,16 @@ namespace DCON_Utility.Tests
             ((Form)first).Close();
             App.Pump(1500);
             Assert.Equal(new[] { second }, Utility.objList.ToArray());
-            main.Close();
+            SelectRow(main, "7017");
+            Assert.Equal(2, Utility.objList.Count);
+            SearchTests.Search(main, 1);
+            Assert.Empty(Utility.objList);
             Assert.True(second.CanShutDown());
+
+            SelectRow(main, "7060");
+            IPlugin last = Utility.objList.Single();
+            main.Close();
+            Assert.True(last.CanShutDown());
         }
     }
 }
