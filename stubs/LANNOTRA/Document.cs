@@ -129,16 +129,6 @@ namespace LANNOTRA
             }
         }
 
-        /// <summary>Forgets the settings read so far, so the next read takes the file again.</summary>
-        public static void ReloadSettings()
-        {
-            lock (settingsLock)
-            {
-                settings = null;
-            }
-            usingLang = GetSetting("Program", "Language") ?? "English";
-        }
-
         public static void SetAutoConfigPath(string path)
         {
             autoConfigPath = path;

@@ -63,12 +63,6 @@ namespace LANNOTRA
                 SearchDoneEvent();
         }
 
-        public static void UpdateAddress(CIO io)
-        {
-            if (updateAddressEvent != null)
-                updateAddressEvent(io);
-        }
-
         public static void FormActivated(string id, IntPtr handle)
         {
             if (FormActivatedEvent != null)

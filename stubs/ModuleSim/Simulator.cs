@@ -104,18 +104,6 @@ namespace ModuleSim
             }
         }
 
-        /// <summary>The played module of a backplane slot, or null.</summary>
-        public Module FindSlot(int slot)
-        {
-            lock (sync)
-            {
-                Port p = ports.Values.FirstOrDefault(x => x.SlotModules != null);
-                if (p == null || slot < 0 || slot >= p.SlotModules.Count)
-                    return null;
-                return p.SlotModules[slot];
-            }
-        }
-
         /// <summary>One line per listening port.</summary>
         public IEnumerable<string> Describe()
         {
@@ -418,7 +406,7 @@ namespace ModuleSim
         // ---- Modbus framing helpers ----
 
         /// <summary>CRC-16 (poly 0xA001, init 0xFFFF) of the first len bytes.</summary>
-        public static int Crc16(byte[] data, int len)
+        static int Crc16(byte[] data, int len)
         {
             int crc = 0xFFFF;
             for (int i = 0; i < len; i++)

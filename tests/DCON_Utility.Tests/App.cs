@@ -32,9 +32,16 @@ namespace DCON_Utility.Tests
                     Directory.Delete(Path.Combine(Dir, d), true);
             }
             File.Delete(Path.Combine(Dir, "DCON_Utility.ini"));
-            Document.ReloadSettings();
+            Restart();
             ClientPool.clientList.Clear();
             Utility.objList.Clear();
+        }
+
+        /// <summary>Makes the program read its settings file again, as a new start does.</summary>
+        public static void Restart()
+        {
+            typeof(Document).GetField("settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Document.usingLang = Document.GetSetting("Program", "Language") ?? "English";
         }
 
         public void Dispose()

@@ -43,7 +43,7 @@ namespace DCON_Utility.Tests
             terminal.Show();
             Assert.Equal("傳送", ((Button)App.Get(terminal, "btnSendCmd")).Text);
 
-            Document.ReloadSettings();
+            App.Restart();
             Assert.Equal("Traditional Chinese", Document.usingLang);
             Choose("English");
             App.Call(main, "RefreshUIText");

@@ -10,7 +10,7 @@ namespace DCON_Utility.Tests
     public class SearchTests
     {
         /// <summary>Stores options for a port as the COM Port dialog does.</summary>
-        public static ClientPort Options(short port, short end, bool modbus, bool loadConfig)
+        internal static ClientPort Options(short port, short end, bool modbus, bool loadConfig)
         {
             ClientPort cp = new ClientPort(port);
             cp.sOption.startAddress = 0;
@@ -30,7 +30,7 @@ namespace DCON_Utility.Tests
         }
 
         /// <summary>Searches a port from frmMain's toolbar and waits for the end of it.</summary>
-        public static void Search(frmMain main, short port)
+        internal static void Search(frmMain main, short port)
         {
             App.Set(main, "currentPort", ClientPool.GetClientPort(port));
             Click(main, "startsearch");
@@ -40,14 +40,14 @@ namespace DCON_Utility.Tests
         }
 
         /// <summary>Clicks the toolbar button of the given tag.</summary>
-        public static void Click(frmMain main, string tag)
+        internal static void Click(frmMain main, string tag)
         {
             ToolBar bar = (ToolBar)App.Get(main, "searchBar");
             ToolBarButton button = bar.Buttons.Cast<ToolBarButton>().Single(b => (string)b.Tag == tag);
             App.Call(main, "searchBar_ButtonClick", bar, new ToolBarButtonClickEventArgs(button));
         }
 
-        public static string[] Rows(frmMain main)
+        internal static string[] Rows(frmMain main)
         {
             return ((ListView)App.Get(main, "lstV")).Items.Cast<ListViewItem>()
                 .Select(i => string.Join(";", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
@@ -107,7 +107,7 @@ namespace DCON_Utility.Tests
             dialog.Close();
             Assert.Equal(2, dialog.activePort);
 
-            Document.ReloadSettings();
+            App.Restart();
             ClientPool.clientList.Clear();
             dialog = new frmComportOption();
             dialog.Show();
