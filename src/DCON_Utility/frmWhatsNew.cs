@@ -52,7 +52,7 @@ namespace DCON_Utility
                 txtText.Width = btnClose.Right - lstTopic.Left;
                 string file = FileUtil.GetAppPath() + "WhatsNew.txt";
                 if (FileUtil.IsFileExist(file))
-                    txtText.Text = File.ReadAllText(file).Replace("\r\n", "\n").Replace("\n", "\r\n");
+                    ShowFile(file);
             }
         }
 
@@ -60,7 +60,12 @@ namespace DCON_Utility
         {
             if (lstTopic.SelectedIndex == -1)
                 return;
-            string file = Path.Combine(folder, lstTopic.Text + ".txt");
+            ShowFile(Path.Combine(folder, lstTopic.Text + ".txt"));
+        }
+
+        /// <summary>Shows a text file, its lines ending in "\r\n" as the multiline box needs.</summary>
+        private void ShowFile(string file)
+        {
             txtText.Text = File.ReadAllText(file).Replace("\r\n", "\n").Replace("\n", "\r\n");
         }
 
