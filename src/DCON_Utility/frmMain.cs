@@ -63,7 +63,7 @@ namespace DCON_Utility
 			InitializeComponent();
 
             Utility.Init();
-            VerStr = "DCON Utility Pro CE V " + assemVer;
+            titleStr = VerStr = "DCON Utility Pro CE V " + assemVer;
             
 			//Event Handler	
 			EventCenter.SearchingEvent += new EventCenter.SearchingProgressHandler(OnSearchChagneEvent);

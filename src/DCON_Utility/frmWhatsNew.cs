@@ -47,6 +47,7 @@ namespace DCON_Utility
             else
             {
                 this.Text = "What's New";
+                this.TopMost = true;
                 lstTopic.Visible = false;
                 txtText.Left = lstTopic.Left;
                 txtText.Width = btnClose.Right - lstTopic.Left;

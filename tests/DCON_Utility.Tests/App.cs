@@ -66,7 +66,8 @@ namespace DCON_Utility.Tests
 
         /// <summary>
         /// Answers the dialogs that open while a form works: a comment dialog with OK, a message
-        /// box by closing it. The message boxes' captions and texts are kept in Messages.
+        /// box or a tool plug-in by closing it. The message boxes' captions and texts and the
+        /// tools' class names are kept in Messages.
         /// </summary>
         public static System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
         private static Timer answerer;
@@ -88,6 +89,11 @@ namespace DCON_Utility.Tests
                     {
                         FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                         Messages.Add(f.Text + ": " + (text == null ? "" : text.GetValue(f)));
+                        f.Close();
+                    }
+                    else if (f.Modal && f.GetType().Namespace == "LANNOTRA")
+                    {
+                        Messages.Add(f.GetType().Name);
                         f.Close();
                     }
                 }

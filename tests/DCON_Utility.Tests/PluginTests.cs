@@ -21,8 +21,8 @@ namespace DCON_Utility.Tests
             return ((ListBox)App.Get(plug, "lstValues")).Items.Cast<object>().Select(i => i.ToString()).ToArray();
         }
 
-        [Fact]
-        public void SelectedModulesOpenTheirPluginsWhichArePolledInTurnAndRemovedWhenClosedOrSearched()
+        /// <summary>A first start of frmMain whose COM1 has been searched.</summary>
+        private static frmMain SearchedCOM1()
         {
             App.Fresh();
             App.AnswerDialogs();
@@ -30,6 +30,13 @@ namespace DCON_Utility.Tests
             main.Show();
             SearchTests.Options(1, 3, false, false);
             SearchTests.Search(main, 1);
+            return main;
+        }
+
+        [Fact]
+        public void SelectedModulesOpenTheirPluginsWhichArePolledInTurnAndRemovedWhenClosedOrSearched()
+        {
+            frmMain main = SearchedCOM1();
 
             SelectRow(main, "7017");
             SelectRow(main, "7060");
@@ -43,8 +50,6 @@ namespace DCON_Utility.Tests
             App.Pump(2500);
             Assert.NotEqual(before, Values(first));
 
-            SearchTests.Click(main, "remoteconfig");
-            Assert.Contains(App.Messages, m => m.Contains("Please close all activated form"));
             SelectRow(main, "7012");
             Assert.Contains(App.Messages, m => m.Contains("Does not support 7012 Configuration function"));
 
@@ -61,6 +66,26 @@ namespace DCON_Utility.Tests
             IPlugin last = Utility.objList.Single();
             main.Close();
             Assert.True(last.CanShutDown());
+        }
+
+        [Fact]
+        public void ToolButtonsRefuseWhileAPluginIsOpenAndOtherwiseOpenTheirTool()
+        {
+            frmMain main = SearchedCOM1();
+            SelectRow(main, "7017");
+            string[] tools = { "remoteconfig", "backplaneconfig", "logger" };
+            foreach (string tag in tools)
+                SearchTests.Click(main, tag);
+            Assert.Equal(3, App.Messages.Count(m => m.Contains("Please close all activated form")));
+            Assert.Equal("DCON Utility Pro CE V " + typeof(frmMain).Assembly.GetName().Version, main.Text);
+
+            ((Form)Utility.objList[0]).Close();
+            App.Pump(1500);
+            App.Messages.Clear();
+            foreach (string tag in tools)
+                SearchTests.Click(main, tag);
+            Assert.Equal(new[] { "RemoteConfig", "Auto_Config", "Logger" }, App.Messages);
+            main.Close();
         }
     }
 }

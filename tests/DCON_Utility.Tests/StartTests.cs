@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using LANNOTRA;
 using Xunit;
@@ -25,6 +26,23 @@ namespace DCON_Utility.Tests
             Assert.False(Utility.WhatsNew);
             Assert.Equal("ID=ID\n", File.ReadAllText(table));
             Assert.Equal(12, ((ToolBar)App.Get(main, "searchBar")).Buttons.Count);
+            main.Close();
+        }
+
+        [Fact]
+        public void AboutListsTheFAQTopicsAndShowsTheChosenOne()
+        {
+            App.Fresh();
+            frmMain main = new frmMain();
+            main.Show();
+            SearchTests.Click(main, "about");
+            Form faq = Application.OpenForms.OfType<frmWhatsNew>().Last(f => f.Text == "FAQ");
+            string[] files = Directory.GetFiles(Path.Combine(App.Dir, "FAQ"), "*.txt").OrderBy(f => f).ToArray();
+            ListBox topics = (ListBox)App.Get(faq, "lstTopic");
+            Assert.Equal(files.Select(Path.GetFileNameWithoutExtension), topics.Items.Cast<string>());
+            topics.SelectedIndex = files.Length - 1;
+            Assert.Equal(File.ReadAllText(files.Last()).Replace("\r\n", "\n"), ((TextBox)App.Get(faq, "txtText")).Text.Replace("\r\n", "\n"));
+            faq.Close();
             main.Close();
         }
     }
