@@ -280,9 +280,9 @@ namespace DCON_Utility
                             tmpIO.module.Firmware = tmpIO.module.configFirmware;
 
                             if(tmpIO.module.ID.Substring(0,2) != "80" 
-                            || tmpIO.module.ID.Substring(0, 2) != "90"
-                            || tmpIO.module.ID.Substring(0, 2) != "81"
-                            || tmpIO.module.ID.Substring(0, 2) != "91")
+                            && tmpIO.module.ID.Substring(0, 2) != "90"
+                            && tmpIO.module.ID.Substring(0, 2) != "81"
+                            && tmpIO.module.ID.Substring(0, 2) != "91")
                             {
                                 List<string> savedCmdList = LoadSearchConfig(ref tmpIO, file);
                                 if (savedCmdList.Count > 0)
@@ -379,9 +379,9 @@ namespace DCON_Utility
 									LANNOTRA.CIO tmpIO2 = new LANNOTRA.CIO();
 
                                     if (tmpIO.module.ID.Substring(0, 2) != "80"
-                                    || tmpIO.module.ID.Substring(0, 2) != "90"
-                                    || tmpIO.module.ID.Substring(0, 2) != "81"
-                                    || tmpIO.module.ID.Substring(0, 2) != "91")
+                                    && tmpIO.module.ID.Substring(0, 2) != "90"
+                                    && tmpIO.module.ID.Substring(0, 2) != "81"
+                                    && tmpIO.module.ID.Substring(0, 2) != "91")
                                     {
                                         tmpIO2.usePort = tmpIO.usePort;
                                         tmpIO2.useProtocol = tmpIO.useProtocol;
@@ -765,6 +765,9 @@ namespace DCON_Utility
 				string str1 = "";
 
 				strArray1 = modText.Split(new Char[] {':'});
+				// "(87K)" nodes of remote modules carry no settings fields to parse.
+				if (strArray1.Length < 6)
+					return;
 				str1 = strArray1[0];
 				if (str1.Substring(0,1) == "-")
 				{
@@ -780,7 +783,7 @@ namespace DCON_Utility
 				if (strArray1[1].IndexOf("S") >= 0)
 				{
 					//backplane module
-					tmpIO.slotLocate = System.Convert.ToInt16(strArray1[1].Substring(1));
+					tmpIO.slotLocate = System.Convert.ToInt16(strArray1[1].Substring(1),16);
 					if (strArray1[2] == "-")
 					{
 						tmpIO.module.moduleType = 0;

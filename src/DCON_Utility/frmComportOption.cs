@@ -140,6 +140,12 @@ namespace DCON_Utility
 			// "COM3:Backplane" splits to "COM3", and Substring(3) gives 3. Any other form throws
 			// here.
 			short portIndex = Convert.ToInt16(tsArray[0].Substring(3));
+			// The port chosen before is closed, so LoadClientOption opens the new one.
+			if(clientP != null)
+			{
+				clientP.Close();
+				clientP.opened =false;
+			}
 			// Reuses the pooled port object when one exists, so its saved options carry over.
 			clientP = ClientPool.GetClientPort(portIndex);
 			if(clientP == null)
@@ -231,6 +237,7 @@ namespace DCON_Utility
 						e81.Checked = clientP.sOption.useEven;
 						e81.Enabled = disable;
 						o81.Checked = clientP.sOption.useOdd;
+						o81.Enabled = disable;
 					
 
 
@@ -291,7 +298,7 @@ namespace DCON_Utility
 				short portIndex = Convert.ToInt16(tsArray[0].Substring(3));
 
 				// Convert.ToInt16 throws on empty, non-numeric or out-of-range text such as
-				// "40000". The closing handler catches this, so nothing after the throw is saved.
+				// "40000". The closing handler catches this, says so and keeps the dialog open.
 				clientP.sOption.startAddress = Convert.ToInt16(txtStart.Text);
 				clientP.sOption.endAddress = Convert.ToInt16(txtEnd.Text);
 				clientP.sOption.baudrate.Clear();
@@ -715,7 +722,7 @@ namespace DCON_Utility
 				// throws.
 				this.activePort = Convert.ToInt16(tsArray[0].Substring(3));
 				SaveOptions();	
-				// When SaveOptions throws, Close is skipped and the port stays open. Resetting
+				// When SaveOptions throws, the dialog stays open with its port. Resetting
 				// opened lets LoadClientOption open the port again the next time this dialog is
 				// shown.
 				this.clientP.Close();
@@ -724,7 +731,8 @@ namespace DCON_Utility
 			catch(Exception dex )
 			{
 				Document.TLog("Test Exit", "Exit Exception " + dex.Message);			
-
+				MessageBox.Show(dex.Message);
+				e.Cancel = true;
 			}
 		}
 

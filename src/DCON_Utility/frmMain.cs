@@ -157,7 +157,8 @@ namespace DCON_Utility
             string line = string.Empty;
             string v = string.Empty;
 
-            StreamWriter fS;
+            StreamWriter fS = null;
+            StreamWriter sw = null;
 
             List<string> noCfgModules = new List<string>();
             #region 
@@ -179,7 +180,7 @@ namespace DCON_Utility
                     cmts = descDlg.saveDescr;
                 }
 
-                StreamWriter sw = new StreamWriter(file, false, System.Text.Encoding.Default);
+                sw = new StreamWriter(file, false, System.Text.Encoding.Default);
 
                 sw.WriteLine("[COMMENT]");
                 foreach (string str in cmts)
@@ -495,7 +496,9 @@ namespace DCON_Utility
             catch (Exception ex)
             {
                 // Any exception ends the save with a message titled by the file name. Files
-                // already written stay on disk.
+                // already written stay on disk, and the open writers are closed.
+                if (sw != null) sw.Close();
+                if (fS != null) fS.Close();
                 MessageBox.Show("Save project failed " + ex.Message, fileName);
             }            
             #endregion
@@ -646,6 +649,7 @@ namespace DCON_Utility
                     catch (System.Exception ex)
                     {
                         Console.WriteLine(ex.Message);
+                        MessageBox.Show("Load project failed " + ex.Message, opDlg.FileName);
                     }
                     return;                
 
@@ -1392,6 +1396,11 @@ namespace DCON_Utility
                 // "<alias>:1F:9:0:N81:0" means address 31, baud code 9, checksum 0, N81 framing
                 // and protocol 0.
                 pS = myNode.Split(':');
+                // Sub-COM (":RS-232"), "(87K)" and ":Not support" nodes carry no settings to parse.
+                if (pS.Length < 6)
+                {
+                    return;
+                }
                 string moduleID = pS[0];
                 if (moduleID.Substring(0, 1) == "-")
                 {
@@ -1404,7 +1413,7 @@ namespace DCON_Utility
                 // the second field marks a slot entry, e.g. "S3" for slot 3.
                 if (pS[1].IndexOf("S") >= 0)
                 {
-                    io1.slotLocate = Convert.ToInt16(pS[1].Substring(1));
+                    io1.slotLocate = Convert.ToInt16(pS[1].Substring(1), 16);
 
                     // A "-" in the baud field is how AddIOToNode writes a REMOTE_PACKAGE entry
                     // ("<alias>:S3:-:-:-:API"). Such an entry has no serial settings to parse and

@@ -80,8 +80,8 @@ namespace DCON_Utility {
                 slotOffset = 1;
             }
 			InitializeComponent();
-            // Both handlers are registered on static events and do nothing while the form is not
-            // activated.
+            // Both handlers are registered on static events, do nothing while the form is not
+            // activated and are removed when it closes.
             EventCenter.doConfigEvent += new EventCenter.ConfigEventHandler(OnConfigEvent);
             EventCenter.ExceptionEvent += new EventCenter.ExceptionHandler(OnExceptionMessage);
 	    }
@@ -1090,11 +1090,10 @@ namespace DCON_Utility {
             if (clientP!=null) {
                 // ioFromClientPort is true after LoadClientIO and false after a model list change,
                 // so it decides between scanned modules and catalogue IDs.
-                if (clientP.searchIOList.Count > 0 && ioFromClientPort) {
-                    // Looks up searchIOList by combo position. This lines up only while
-                    // LoadClientIO has added every scanned module, and it skips those with
-                    // moduleType 0.
-                    currIO = clientP.searchIOList[cboIOList.SelectedIndex];
+                if (clientP.searchIOList.Count > 0 && ioFromClientPort && cboIOList.SelectedIndex != -1) {
+                    // Looks up the combo position among the scanned modules LoadClientIO listed,
+                    // those whose moduleType is not 0.
+                    currIO = clientP.searchIOList.FindAll(delegate(CIO io) { return io.module.moduleType != 0; })[cboIOList.SelectedIndex];
                     ChangeIOParameter(currIO);
                 }
                 else {
@@ -1352,11 +1351,13 @@ namespace DCON_Utility {
         }
 
         /// <summary>
-        /// Clears the flag first so later events no longer write to this form, then closes the
-        /// client port if it is open.
+        /// Clears the flag and removes the event handlers first so later events no longer reach
+        /// this form, then closes the client port if it is open.
         /// </summary>
         private void frmTerminal_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
             activated = false;
+            EventCenter.doConfigEvent -= new EventCenter.ConfigEventHandler(OnConfigEvent);
+            EventCenter.ExceptionEvent -= new EventCenter.ExceptionHandler(OnExceptionMessage);
             if (clientP != null) {
                 if (clientP.opened) {
                     clientP.Close();
@@ -1391,10 +1392,12 @@ namespace DCON_Utility {
         }
 
         /// <summary>
-        /// Keeps typed commands in upper case, e.g. "$01m" becomes "$01M".
+        /// Keeps typed commands in upper case, e.g. "$01m" becomes "$01M", with the caret where it was.
         /// </summary>
         private void txtCmd_TextChanged(object sender, EventArgs e) {
+            int caret = txtCmd.SelectionStart;
             txtCmd.Text = txtCmd.Text.ToUpper();
+            txtCmd.SelectionStart = caret;
         }
 
         /// <summary>
@@ -1414,13 +1417,13 @@ namespace DCON_Utility {
                 ioList = IOList.LoadtMList();
             }
             else if (cboModel.SelectedIndex == 3) {
-                ioList = IOList.LoadZTList();
+                ioList = IOList.LoadOthers();
             }
             else if (cboModel.SelectedIndex == 4) {
                 ioList = IOList.LoadGASList();
             }
             else if (cboModel.SelectedIndex == 5) {
-                ioList = IOList.LoadOthers();
+                ioList = IOList.LoadZTList();
             }
             foreach (string s in ioList) {
                 // These IDs are listed once per channel-count variant, e.g. "87017Z/10Ch" and
@@ -1483,8 +1486,8 @@ namespace DCON_Utility {
                                 // gives refAddr 16 and offset 2.
                                 c.refAddr = (ushort)(cc[2] * 256 + cc[3]);
                                 c.offset = (ushort)(cc[4] * 256 + cc[5]);
-                                if (p.cmdName.IndexOf("GET_SIMPLE_AI_ALARM_STATUS") >= 0)
-                                    p.cmdType = -1;
+                                if (c.cmdName.IndexOf("GET_SIMPLE_AI_ALARM_STATUS") >= 0)
+                                    c.cmdType = -1;
                                 break;
                             case 0x02:
                                 c.refAddr = (ushort)(cc[2] * 256 + cc[3]);

@@ -68,6 +68,7 @@ namespace LANNOTRA
         public byte funCode;
         public ushort refAddr;
         public ushort offset;
+        public int cmdType;
     }
 
     /// <summary>A COM port of this machine, as ports.ini lists it.</summary>

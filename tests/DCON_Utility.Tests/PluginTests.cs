@@ -69,6 +69,32 @@ namespace DCON_Utility.Tests
         }
 
         [Fact]
+        public void ATreeNodeOfAModuleOpensItsPluginAndNodesWithoutSettingsOpenNothing()
+        {
+            frmMain main = SearchedCOM1();
+            CIO sub = new CIO();
+            sub.usePort = 1;
+            sub.module.Aliases = "I-7520";
+            sub.module.subCOMFlag = true;
+            sub.supportStatus = true;
+            App.Call(main, "AddIOToNode", sub);
+            CIO remote = new CIO();
+            remote.usePort = 1;
+            remote.module.Aliases = "RU-87P8";
+            remote.module.remote8K = true;
+            remote.module.moduleType = (int)ModuleType.REMOTE;
+            App.Call(main, "AddIOToNode", remote);
+            TreeView tree = (TreeView)App.Get(main, "treeV");
+            foreach (TreeNode node in tree.Nodes[0].Nodes.Cast<TreeNode>().Where(n => !n.Text.StartsWith("70")).ToArray())
+                tree.SelectedNode = node;
+            Assert.Empty(Utility.objList);
+
+            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text.StartsWith("7017:"));
+            Assert.Equal("7017", Utility.objList.Single().GetIO().module.ID);
+            main.Close();
+        }
+
+        [Fact]
         public void ToolButtonsRefuseWhileAPluginIsOpenAndOtherwiseOpenTheirTool()
         {
             frmMain main = SearchedCOM1();

@@ -75,6 +75,13 @@ namespace DCON_Utility.Tests
             string[][] shown = Select(cmp, Node(cmp, " -7017"));
             Assert.Equal(shown[0], shown[1]);
             Assert.DoesNotContain(shown[0], l => l.StartsWith(">> "));
+            CIO remote = new CIO();
+            remote.usePort = 1;
+            remote.module.Aliases = "RU-87P8";
+            remote.module.remote8K = true;
+            remote.module.moduleType = (int)ModuleType.REMOTE;
+            App.Call(cmp, "ShowSearchIO", remote, 0);
+            Select(cmp, Node(cmp, " -RU-87P8(87K)"));
             cmp.Close();
 
             app.Sim.Find(1, 1).TT = 0x09;

@@ -100,11 +100,21 @@ namespace DCON_Utility.Tests
             Utility.Init();
             frmComportOption dialog = new frmComportOption();
             dialog.Show();
+            ClientPort first = (ClientPort)App.Get(dialog, "clientP");
+            Assert.True(first.opened);
             ((ComboBox)App.Get(dialog, "cboComport")).SelectedItem = "COM2";
+            Assert.False(first.opened);
             ((TextBox)App.Get(dialog, "txtEnd")).Text = "7";
             ((CheckBox)App.Get(dialog, "baud9")).Checked = true;
             ((CheckBox)App.Get(dialog, "rtu")).Checked = true;
+            App.AnswerDialogs();
+            ((TextBox)App.Get(dialog, "txtTimeout")).Text = "5O";
             dialog.Close();
+            Assert.True(dialog.Visible);
+            Assert.Single(App.Messages);
+            ((TextBox)App.Get(dialog, "txtTimeout")).Text = "50";
+            dialog.Close();
+            Assert.False(dialog.Visible);
             Assert.Equal(2, dialog.activePort);
 
             App.Restart();

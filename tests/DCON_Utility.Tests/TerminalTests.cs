@@ -50,6 +50,12 @@ namespace DCON_Utility.Tests
             Assert.Equal("!027060", Send("COM1", 0, "19200", 1, 2, "$02M"));
             ListBox events = (ListBox)App.Get(terminal, "lstEvent");
             Assert.Contains("$02M==>!027060", events.Items.Cast<object>().Select(i => i.ToString()));
+
+            TextBox typed = (TextBox)App.Get(terminal, "txtCmd");
+            typed.Text = "";
+            foreach (char key in "$02f")
+                typed.SelectedText = key.ToString();
+            Assert.Equal("$02F", typed.Text);
         }
 
         [Fact]
