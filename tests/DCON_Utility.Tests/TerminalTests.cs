@@ -56,6 +56,7 @@ namespace DCON_Utility.Tests
             foreach (char key in "$02f")
                 typed.SelectedText = key.ToString();
             Assert.Equal("$02F", typed.Text);
+            Assert.Equal(4, typed.SelectionStart);
         }
 
         [Fact]
