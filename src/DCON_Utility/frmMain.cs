@@ -22,7 +22,7 @@ namespace DCON_Utility
         LANNOTRA.ClientPort currentPort;
         LANNOTRA.ClientPort previousPort;
         /// <summary>
-        /// pStruct passes search progress from OnSearchChagneEvent to searchTimer_Tick.
+        /// pStruct passes search progress from OnSearchChangeEvent to searchTimer_Tick.
         /// </summary>
         pBarStruct pStruct = new pBarStruct();
         TreeNode rootNode = new TreeNode();
@@ -66,7 +66,7 @@ namespace DCON_Utility
             titleStr = VerStr = "DCON Utility Pro CE V " + assemVer;
             
 			//Event Handler	
-			EventCenter.SearchingEvent += new EventCenter.SearchingProgressHandler(OnSearchChagneEvent);
+			EventCenter.SearchingEvent += new EventCenter.SearchingProgressHandler(OnSearchChangeEvent);
 			//Event handler for Found IO Message
 			EventCenter.FindIOEvent += new EventCenter.IOFoundEventHandler(OnSearchEvent);
 			EventCenter.updateAddressEvent += new EventCenter.ChangeAddressHandler(OnUpdateAddress);
@@ -155,7 +155,7 @@ namespace DCON_Utility
             string fileName = file;
             string autoConfigPath = string.Empty;
             string line = string.Empty;
-            string v = string.Empty;
+            string dirPath = string.Empty;
 
             StreamWriter fS = null;
             StreamWriter sw = null;
@@ -245,20 +245,20 @@ namespace DCON_Utility
                     MessageBox.Show("The following modules don't have any configurations, \n\r" + mList + "\n\r  1. Check \"Search and Load I/O Config.\" to load settings for all modules.\n\r  2. Or, click the specified module name to load settings.", "Warning");
                 }
                 #region Create .ini
-                v = string.Empty;
-                // v becomes the save folder with a trailing backslash, rebuilt from the path
+                dirPath = string.Empty;
+                // dirPath becomes the save folder with a trailing backslash, rebuilt from the path
                 // parts.
                 if (name.Length > 0)
                 {
                     for (int idx = 0; idx < name.Length - 1; idx++)
                     {
-                        v += name[idx] + "\\";
+                        dirPath += name[idx] + "\\";
                     }
                 }
-                v = v + "config\\";
-                FileUtil.MKDir(v);
+                dirPath = dirPath + "config\\";
+                FileUtil.MKDir(dirPath);
                 string[] fileOri = fileName.Split('.');
-                file = v + fileOri[0] + ".dat";
+                file = dirPath + fileOri[0] + ".dat";
                 sw = new StreamWriter(file, false, System.Text.Encoding.Default);               
                 foreach (ClientPort client in ClientPool.clientList)
                 {
@@ -381,7 +381,7 @@ namespace DCON_Utility
                 sw.Close();
                 #endregion
                 #region Create .cfg file for Runtime
-                file = v + fileOri[0] + ".cfg";
+                file = dirPath + fileOri[0] + ".cfg";
                 // The runtime .cfg is written in UTF-8. All other project files use
                 // Encoding.Default.
                 sw = new StreamWriter(file, false, System.Text.Encoding.UTF8);
@@ -414,7 +414,6 @@ namespace DCON_Utility
                                             string desc = io.cmdDescList[i];
                                             if (desc.Length > 0)
                                             {
-                                                desc = io.cmdDescList[i];
                                                 line = string.Format("{0} = {1}", title, desc);
                                                 fS.WriteLine(line);
                                             }
@@ -452,7 +451,6 @@ namespace DCON_Utility
                                             string desc = io.cmdDescList[i];
                                             if (desc.Length > 0)
                                             {
-                                                desc = io.cmdDescList[i];
                                                 line = string.Format("{0} = {1}", title, desc);
                                                 sw.WriteLine(line);
                                             }
@@ -1056,7 +1054,6 @@ namespace DCON_Utility
                             {
                                 value = lv.Columns[i].Text.Trim();
                                 id = value;
-                                id = value.Trim();
                                 Document.AddUITextToIO(id, value, gIO);
                             }
                         }
@@ -1300,7 +1297,7 @@ namespace DCON_Utility
                     // Switching ports rebuilds the list view from that port's searchIOList, in
                     // list order. hasShow is cleared so ShowSearchIO does not skip the entries,
                     // which keeps list row n matched to searchIOList[n] for the list handlers.
-                    if (port != (short)currentPort.portNum)
+                    if (port != currentPort.portNum)
                     {
                         previousPort = ClientPool.GetClientPort(port);
                         ClearLstV();
@@ -1363,7 +1360,7 @@ namespace DCON_Utility
 
                 //clear client port 's sOption.active flag
                 ClientPool.ResetClientPortActiveFlag();
-                if (port != (short)currentPort.portNum)
+                if (port != currentPort.portNum)
                 {
                     previousPort = ClientPool.GetClientPort(port);
                     ClearLstV();
@@ -1406,98 +1403,98 @@ namespace DCON_Utility
                 {
                     moduleID = moduleID.Substring(1);
                 }
-                CIO io1 = new CIO();
-                io1.module.ID = moduleID;
-                io1.useInterface = 0;
+                CIO selectedIO = new CIO();
+                selectedIO.module.ID = moduleID;
+                selectedIO.useInterface = 0;
                 // An address is written as two hex digits and can never contain "S". So an "S" in
                 // the second field marks a slot entry, e.g. "S3" for slot 3.
                 if (pS[1].IndexOf("S") >= 0)
                 {
-                    io1.slotLocate = Convert.ToInt16(pS[1].Substring(1), 16);
+                    selectedIO.slotLocate = Convert.ToInt16(pS[1].Substring(1), 16);
 
                     // A "-" in the baud field is how AddIOToNode writes a REMOTE_PACKAGE entry
                     // ("<alias>:S3:-:-:-:API"). Such an entry has no serial settings to parse and
                     // gets netAddress -1.
                     if (pS[2] == "-")
                     {
-                        io1.module.moduleType = (int)ModuleType.REMOTE_PACKAGE;
-                        io1.netAddress = -1;
+                        selectedIO.module.moduleType = (int)ModuleType.REMOTE_PACKAGE;
+                        selectedIO.netAddress = -1;
                     }
                     else
                     {
-                        io1.module.remote8K = false;
-                        io1.module.ru87K = false;
-                        io1.module.moduleType = -1;
-                        io1.netAddress = 0;
+                        selectedIO.module.remote8K = false;
+                        selectedIO.module.ru87K = false;
+                        selectedIO.module.moduleType = -1;
+                        selectedIO.netAddress = 0;
 
                         // Baud is written with {1:X1}, so it is read back as hex. Checksum and
                         // protocol are written in decimal.
-                        io1.useBaudrate = Convert.ToInt16(pS[2], 16);
-                        io1.useChecksum = Convert.ToInt16(pS[3]);
+                        selectedIO.useBaudrate = Convert.ToInt16(pS[2], 16);
+                        selectedIO.useChecksum = Convert.ToInt16(pS[3]);
                         // Only N81, N82, E81 and O81 are recognised. Any other token leaves
                         // parity, data bits and stop bits at their CIO defaults. The parity codes
                         // used here are 0 none, 1 odd and 2 even.
                         switch (pS[4])
                         {
                             case "N81":
-                                io1.useParity = 0;
-                                io1.useDataBit = 8;
-                                io1.useStopBit = 1; 
+                                selectedIO.useParity = 0;
+                                selectedIO.useDataBit = 8;
+                                selectedIO.useStopBit = 1; 
                                 break;
                             case "N82":
-                                io1.useParity = 0;
-                                io1.useDataBit = 8;
-                                io1.useStopBit = 2; 
+                                selectedIO.useParity = 0;
+                                selectedIO.useDataBit = 8;
+                                selectedIO.useStopBit = 2; 
                                 break;
                             case "E81":
-                                io1.useParity = 2;
-                                io1.useDataBit = 8;
-                                io1.useStopBit = 1; 
+                                selectedIO.useParity = 2;
+                                selectedIO.useDataBit = 8;
+                                selectedIO.useStopBit = 1; 
                                 break;
                             case "O81":
-                                io1.useParity = 1;
-                                io1.useDataBit = 8;
-                                io1.useStopBit = 1; 
+                                selectedIO.useParity = 1;
+                                selectedIO.useDataBit = 8;
+                                selectedIO.useStopBit = 1; 
                                 break;
                         }
-                        io1.useProtocol = Convert.ToInt16(pS[5]);
+                        selectedIO.useProtocol = Convert.ToInt16(pS[5]);
                     }
                 }
                 else
                 {                    
-                    io1.module.moduleType = -1;
+                    selectedIO.module.moduleType = -1;
                     // The address comes back from its two hex digits, e.g. "1F" gives 31.
-                    io1.netAddress = Convert.ToInt16(pS[1], 16);
-                    io1.useBaudrate = Convert.ToInt16(pS[2], 16);
-                    io1.useChecksum = Convert.ToInt16(pS[3]);
+                    selectedIO.netAddress = Convert.ToInt16(pS[1], 16);
+                    selectedIO.useBaudrate = Convert.ToInt16(pS[2], 16);
+                    selectedIO.useChecksum = Convert.ToInt16(pS[3]);
                     switch (pS[4])
                     {
                         case "N81":
-                            io1.useParity = 0;
-                            io1.useDataBit = 8;
-                            io1.useStopBit = 1; 
+                            selectedIO.useParity = 0;
+                            selectedIO.useDataBit = 8;
+                            selectedIO.useStopBit = 1; 
                             break;
                         case "N82":
-                            io1.useParity = 0;
-                            io1.useDataBit = 8;
-                            io1.useStopBit = 2; 
+                            selectedIO.useParity = 0;
+                            selectedIO.useDataBit = 8;
+                            selectedIO.useStopBit = 2; 
                             break;
                         case "E81":
-                            io1.useParity = 2;
-                            io1.useDataBit = 8;
-                            io1.useStopBit = 1; 
+                            selectedIO.useParity = 2;
+                            selectedIO.useDataBit = 8;
+                            selectedIO.useStopBit = 1; 
                             break;
                         case "O81":
-                            io1.useParity = 1;
-                            io1.useDataBit = 8;
-                            io1.useStopBit = 1; 
+                            selectedIO.useParity = 1;
+                            selectedIO.useDataBit = 8;
+                            selectedIO.useStopBit = 1; 
                             break;
                     }
-                    io1.useProtocol = Convert.ToInt16(pS[5]);
+                    selectedIO.useProtocol = Convert.ToInt16(pS[5]);
                 }
 
                 //LoadIO Information from INI file
-                bool loadIniFlag = Document.LoadModuleINI(moduleID, ref io1);
+                bool loadIniFlag = Document.LoadModuleINI(moduleID, ref selectedIO);
 
 
                 // Nothing more happens unless the module INI loads. In that case the selection has
@@ -1511,12 +1508,12 @@ namespace DCON_Utility
                     if (Var.waitReady())
                     {
                         System.Threading.Thread.Sleep(500);
-                        if (io1.module.ID != string.Empty)
+                        if (selectedIO.module.ID != string.Empty)
                         {
                             //為'B:0,opCMD0,101:150當選取時，避免搜尋序列號大於10時無法快速切換問題
                             Var.quitSearch = true;
                             //reset search progress bar
-                            pBar.Value = (int)0; int cnt = e.Node.Index;
+                            pBar.Value = 0; int cnt = e.Node.Index;
 
                             // OnUpdateAddress uses configIndex to pick a list row. Here it takes
                             // this tree node's index among its siblings.
@@ -1527,7 +1524,7 @@ namespace DCON_Utility
                                 // The module is found by the fields parsed from the node text, not
                                 // by the node index. A null result or a sub-COM module ends the
                                 // selection here.
-                                CIO cmdIO = currentPort.findSearchedIO(io1);
+                                CIO cmdIO = currentPort.findSearchedIO(selectedIO);
 
                                 if (cmdIO == null)
                                 {
@@ -1974,7 +1971,7 @@ namespace DCON_Utility
                         {
                             updateIndex = Utility.objList.Count-1;
                         }
-                        IPlugin plugObj = (IPlugin)Utility.objList[updateIndex];
+                        IPlugin plugObj = Utility.objList[updateIndex];
                         CIO io = plugObj.GetIO();
 
                         if (!io.isOffline)
@@ -2126,7 +2123,7 @@ namespace DCON_Utility
             {
                 // The port where backplane modules turn up becomes backplanePort. ShowSearchIO
                 // uses it to choose the slot layout.
-                backplanePort = (short)currentPort.portNum;
+                backplanePort = currentPort.portNum;
                 if (searchedIO.module.moduleType == (int)ModuleType.REMOTE_PACKAGE)
                 {
                     // Slot 3, for example, gives ":S3:-:-:-:API".
@@ -2278,9 +2275,9 @@ namespace DCON_Utility
         /// Only records progress in pStruct and raises searchingProgressFlag. searchTimer_Tick
         /// copies both to pBar and statusBar.
         /// </summary>
-        private void OnSearchChagneEvent(SearchComportOption option, CIO io)
+        private void OnSearchChangeEvent(SearchComportOption option, CIO io)
         {
-            string canNotSearchText = string.Empty;
+            string statusText = string.Empty;
             string baudS = string.Empty;
             string parityStr = string.Empty;
             string checksumStr = string.Empty;
@@ -2294,7 +2291,7 @@ namespace DCON_Utility
             bool odd = option.useOdd;
             #region create searching status string
             // Fixed-width fields keep the status line in columns.
-            canNotSearchText = ("COM:" + option.portNumber.ToString()).PadRight(10, ' ');
+            statusText = ("COM:" + option.portNumber.ToString()).PadRight(10, ' ');
             protocolStr = Var.protocolStr[io.useProtocol].PadRight(20, ' ');
             parityStr = Var.parityS[io.parityIndex].PadRight(12, ' ');
             baudS = "Baud Rate:" + Var.BaudRateSelection[io.useBaudrate].ToString();
@@ -2307,7 +2304,7 @@ namespace DCON_Utility
             if (io.slotLocate >= 0 && currentPort.backplaneCom)
             {
                 pStruct.val = (int)io.slotLocate;
-                canNotSearchText = canNotSearchText + " || Slot:" + io.slotLocate.ToString() + string.Format("[{0:X2}h]", io.slotLocate); ;
+                statusText = statusText + " || Slot:" + io.slotLocate.ToString() + string.Format("[{0:X2}h]", io.slotLocate); ;
             }
             else
             {
@@ -2316,19 +2313,19 @@ namespace DCON_Utility
                 if ((io.netAddress + 1) > 255)
                 {
                     pStruct.val = 255;
-                    canNotSearchText = addrS;
+                    statusText = addrS;
                 }
                 else
                 {
                     pStruct.val = io.netAddress + 1;
-                    canNotSearchText = canNotSearchText + addrS;
+                    statusText = statusText + addrS;
                 }            
             }
-            canNotSearchText = canNotSearchText + baudS + parityStr;
+            statusText = statusText + baudS + parityStr;
             checksumStr = "Checksum:" + Var.checksumStr[io.useChecksum];
-            canNotSearchText = canNotSearchText + checksumStr.PadRight(20) + protocolStr;
+            statusText = statusText + checksumStr.PadRight(20) + protocolStr;
             //creat search statud information
-            pStruct.statusStr = canNotSearchText;
+            pStruct.statusStr = statusText;
             #endregion
         }
 
@@ -2415,7 +2412,7 @@ namespace DCON_Utility
                 return;
             searchedIO.hasShow = true;
             //每次加入IO module在的Port
-            string calltmp = "COM" + searchedIO.usePort.ToString();
+            string searchedInfo = "COM" + searchedIO.usePort.ToString();
 
             //Sub Item information
             if (searchedIO.usePort == backplanePort)
@@ -2428,7 +2425,7 @@ namespace DCON_Utility
                 ListViewItem lstViewItem = new ListViewItem();
                  lstViewItem.Text = searchedIO.module.ID;
                                       
-                calltmp = calltmp + ";" + lstViewItem.Text;
+                searchedInfo = searchedInfo + ";" + lstViewItem.Text;
 
                 lstV.Items.Add(lstViewItem);                                
 
@@ -2456,36 +2453,36 @@ namespace DCON_Utility
 
                 lstV.Items[listIndex].SubItems.Add(subItem);
 
-                calltmp = calltmp + ";" + subItem.Text;
+                searchedInfo = searchedInfo + ";" + subItem.Text;
 
                 //baudrate
                 if (searchedIO.module.moduleType == (int)ModuleType.REMOTE_PACKAGE || searchedIO.module.subCOMFlag)
                 {
                     subItem = new ListViewItem.ListViewSubItem();
                     subItem.Text = "-";
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                     lstV.Items[listIndex].SubItems.Add(subItem);
 
                     subItem = new ListViewItem.ListViewSubItem();
-                    subItem.Text =            subItem.Text = "-";
+                    subItem.Text = "-";
                     lstV.Items[listIndex].SubItems.Add(subItem);
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
 
                     subItem = new ListViewItem.ListViewSubItem();
-                    subItem.Text =            subItem.Text = "-";
+                    subItem.Text = "-";
                     lstV.Items[listIndex].SubItems.Add(subItem);
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                 }
                 else
                 {
                     subItem = new ListViewItem.ListViewSubItem();
                     subItem.Text = Var.BaudRateSelection[searchedIO.useBaudrate].ToString();                       
                     lstV.Items[listIndex].SubItems.Add(subItem);
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
 
                     subItem = new ListViewItem.ListViewSubItem();
                     subItem.Text = Var.checksumStr[searchedIO.useChecksum];
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                     lstV.Items[listIndex].SubItems.Add(subItem);
 
                     subItem = new ListViewItem.ListViewSubItem();
@@ -2515,7 +2512,7 @@ namespace DCON_Utility
                         subItem.Text = Var.parityS[2];
                         lstV.Items[listIndex].SubItems.Add(subItem);
                     }
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                 }
 
                 subItem = new ListViewItem.ListViewSubItem();
@@ -2532,7 +2529,7 @@ namespace DCON_Utility
                     subItem.Text = "Remote I/O";
                 }
 
-                calltmp = calltmp + ";" + subItem.Text;
+                searchedInfo = searchedInfo + ";" + subItem.Text;
                 lstV.Items[listIndex].SubItems.Add(subItem);
 
                 subItem = new ListViewItem.ListViewSubItem();
@@ -2552,10 +2549,10 @@ namespace DCON_Utility
                 }
                 lstV.Items[listIndex].SubItems.Add(subItem);
 
-                calltmp = calltmp + ";" + subItem.Text;
+                searchedInfo = searchedInfo + ";" + subItem.Text;
 
                 //comment
-                calltmp = calltmp + ";" + searchedIO.module.Firmware + ";" + searchedIO.supportedProtocol.ToString();
+                searchedInfo = searchedInfo + ";" + searchedIO.module.Firmware + ";" + searchedIO.supportedProtocol.ToString();
 
 
                 //status
@@ -2630,7 +2627,7 @@ namespace DCON_Utility
                 }
                 lstV.Items.Add(lstViewItem);
 
-                calltmp = calltmp + ";" + lstViewItem.Text;
+                searchedInfo = searchedInfo + ";" + lstViewItem.Text;
 
                 #region Write Search IO Configuration Information
 
@@ -2655,25 +2652,25 @@ namespace DCON_Utility
 
                 lstV.Items[listIndex].SubItems.Add(subItem);
 
-                calltmp = calltmp + ";" + subItem.Text;
+                searchedInfo = searchedInfo + ";" + subItem.Text;
 
                 //baudrate
                 if (searchedIO.module.moduleType == (int)ModuleType.REMOTE_PACKAGE)
                 {
                     subItem = new ListViewItem.ListViewSubItem();
                     subItem.Text = "-";
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                     lstV.Items[listIndex].SubItems.Add(subItem);
 
                     subItem = new ListViewItem.ListViewSubItem();
-                    subItem.Text =            subItem.Text = "-";
+                    subItem.Text = "-";
                     lstV.Items[listIndex].SubItems.Add(subItem);
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
 
                     subItem = new ListViewItem.ListViewSubItem();
-                    subItem.Text =            subItem.Text = "-";
+                    subItem.Text = "-";
                     lstV.Items[listIndex].SubItems.Add(subItem);
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                 }
                 else
                 {
@@ -2683,17 +2680,17 @@ namespace DCON_Utility
                     lstV.Items[listIndex].SubItems.Add(subItem);
                           
 
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
 
                     subItem = new ListViewItem.ListViewSubItem();
                     subItem.Text = Var.checksumStr[searchedIO.useChecksum];
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                     lstV.Items[listIndex].SubItems.Add(subItem);
 
                     subItem = new ListViewItem.ListViewSubItem();
                     subItem.Text = Var.parityS[searchedIO.parityIndex];
                     lstV.Items[listIndex].SubItems.Add(subItem);
-                    calltmp = calltmp + ";" + subItem.Text;
+                    searchedInfo = searchedInfo + ";" + subItem.Text;
                 }
                 //設定顯示之字串
 
@@ -2799,7 +2796,7 @@ namespace DCON_Utility
                 }
 
                 lstV.Items[listIndex].SubItems.Add(subItem);
-                calltmp = calltmp + ";" + subItem.Text;
+                searchedInfo = searchedInfo + ";" + subItem.Text;
 
                 subItem = new ListViewItem.ListViewSubItem();
 
@@ -2817,11 +2814,11 @@ namespace DCON_Utility
                     tag = "[" + Var.protocolStr[searchedIO.useProtocol] + "]" + searchedIO.module.ioDescr;
                 }
                 subItem.Text = tag;
-                calltmp = calltmp + ";" + subItem.Text;
+                searchedInfo = searchedInfo + ";" + subItem.Text;
                 lstV.Items[listIndex].SubItems.Add(subItem);
 
                 //comment
-                calltmp = calltmp + ";" + searchedIO.module.Firmware + ";" + searchedIO.supportedProtocol.ToString();
+                searchedInfo = searchedInfo + ";" + searchedIO.module.Firmware + ";" + searchedIO.supportedProtocol.ToString();
 
                 //status
                 subItem = new ListViewItem.ListViewSubItem();
@@ -2866,7 +2863,7 @@ namespace DCON_Utility
             
             // Stored on the CIO for SaveSearchMap. updateSearchInfoStr runs after the field is
             // set.
-            searchedIO.searchedInfoStr = calltmp;
+            searchedIO.searchedInfoStr = searchedInfo;
             searchedIO.updateSearchInfoStr();
                
             // The whole tree is expanded each time a module is added.
@@ -2937,7 +2934,7 @@ namespace DCON_Utility
             {
                 for (int i = Utility.objList.Count - 1; i >= 0; i--)
                 {
-                    IPlugin plugObj = (IPlugin)Utility.objList[i];
+                    IPlugin plugObj = Utility.objList[i];
                     CIO io = plugObj.GetIO();
                     if (io.usePort == currentPort.portNum)
                     {
@@ -2969,7 +2966,7 @@ namespace DCON_Utility
                     // and 385 in RU mode.
                     if (currentPort.sOption.needRUAddrMode == true)
                     {
-                        pStruct.maxVal = 128 + (short)currentPort.sOption.endAddress + 1;
+                        pStruct.maxVal = 128 + currentPort.sOption.endAddress + 1;
                     }
                     else
                     {
@@ -3099,7 +3096,7 @@ namespace DCON_Utility
                 if (idx.Count != 0)
                 {
                     //reset search progress bar
-                    pBar.Value = (int)0;
+                    pBar.Value = 0;
                     int cnt = idx[0];
 
                     // configIndex lets OnUpdateAddress rewrite this row's address cell.
@@ -3203,7 +3200,7 @@ namespace DCON_Utility
                 if (idx.Count != 0)
                 {
                     //reset search progress bar
-                    pBar.Value = (int)0;
+                    pBar.Value = 0;
                     int cnt = idx[0];
 
                     if (cnt >= 0 && cnt < currentPort.searchIOList.Count)
