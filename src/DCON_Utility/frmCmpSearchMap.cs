@@ -63,15 +63,15 @@ namespace DCON_Utility
 		/// Reads one module's saved commands and descriptions from "config\&lt;name&gt;.dat" and
 		/// "config\&lt;name&gt;.cfg" beside the project file. &lt;name&gt; is the project file name
 		/// up to its first dot: "\a\b\proj.map" reads "\a\b\config\proj.dat" and
-		/// "\a\b\config\proj.cfg". Only lines after the header line equal to siteEnd and before
+		/// "\a\b\config\proj.cfg". Only lines after the header line equal to sectionHeader and before
 		/// "END" are taken, and lines naming any of the five listed commands are left out. Returns
 		/// the lines kept from both files, .dat lines first. The same data also goes into io's temp
 		/// lists, which are appended to and never cleared here.
 		/// </summary>
 		public List<string> LoadSearchConfig(ref LANNOTRA.CIO io, string file)
 		{
-			string modName = string.Empty;
-			string siteEnd = "[" + Utility.ToIOCommStr(io) + "]";
+			string line = string.Empty;
+			string sectionHeader = "[" + Utility.ToIOCommStr(io) + "]";
 			List<string> savedCmdList = new List<string>();
 
 			//set offline IO config from configure INI file
@@ -81,47 +81,46 @@ namespace DCON_Utility
 			//modFile folder+\config\+modFile.dat
 
 			//get the file directory 
-			string fileName = string.Empty;
+			string configPath = string.Empty;
 			int start = 0;
 			if (nArray.Length > 0)
 			{
 				for (int i = 0; i < (nArray.Length - 1); i++)
 				{
-					fileName = fileName + nArray[i] + "\\";
+					configPath = configPath + nArray[i] + "\\";
 				}
 			}
-			fileName = fileName + "config\\";
+			configPath = configPath + "config\\";
 
 			//Load IO Configures
 			nArray = modFile.Split('.');
 			// nArray now holds the project file name split on '.', and its first element names
 			// both config files.
-			file = fileName + nArray[0] + ".dat";
+			file = configPath + nArray[0] + ".dat";
             // The .dat file is read with the system default code page and the .cfg file as UTF-8.
             // Changing either changes how non-ASCII text decodes.
             StreamReader sReader = new StreamReader(file,System.Text.Encoding.Default);
 			while (sReader.EndOfStream == false)
 			{
-				modName = string.Empty;
-				modName = sReader.ReadLine();
+				line = sReader.ReadLine();
 				if (start == 1)
 				{
-					if (modName != string.Empty)
+					if (line != string.Empty)
 					{
-						if (modName == "END")
+						if (line == "END")
 						{
 							break;
 						}
-						else if (modName.IndexOf("SET_DO_SAFE_VALUE") >= 0 | modName.IndexOf("SET_DO_POWER_ON_VALUE") >= 0 | modName.IndexOf("CLEAR_WDT_FLAG") >= 0 | modName.IndexOf("SET_AO_SAFE") >= 0 | modName.IndexOf("SET_AO_POWER") >= 0)
+						else if (line.IndexOf("SET_DO_SAFE_VALUE") >= 0 | line.IndexOf("SET_DO_POWER_ON_VALUE") >= 0 | line.IndexOf("CLEAR_WDT_FLAG") >= 0 | line.IndexOf("SET_AO_SAFE") >= 0 | line.IndexOf("SET_AO_POWER") >= 0)
 						{
 							//do nothing
 						}
 						else
 						{
-							savedCmdList.Add(modName);
+							savedCmdList.Add(line);
 							// Fields are split on every '='. A third field goes to tempRecList
 							// only when there are exactly three fields.
-							string[] cmdAry = modName.Split('=');
+							string[] cmdAry = line.Split('=');
 							if(cmdAry.Length > 0)
 							{
 								io.tempTitleList.Add(cmdAry[0].Trim());
@@ -139,7 +138,7 @@ namespace DCON_Utility
 				}
 
 				//beginning 
-				if (modName == siteEnd)
+				if (line == sectionHeader)
 				{
 					start = 1;
 				}
@@ -150,38 +149,37 @@ namespace DCON_Utility
 			start = 0;
 
 			//Load IO Descriptions
-			file = fileName + nArray[0] + ".cfg";
+			file = configPath + nArray[0] + ".cfg";
 			sReader = new StreamReader(file,System.Text.Encoding.UTF8);
 			while (sReader.EndOfStream == false)
 			{
-				modName = string.Empty;
-				modName = sReader.ReadLine();
+				line = sReader.ReadLine();
 				if (start == 1)
 				{
-					if (modName != string.Empty)
+					if (line != string.Empty)
 					{
-						if (modName == "END")
+						if (line == "END")
                         {
 							break;
 						}
-						else if (modName.IndexOf("SET_DO_SAFE_VALUE") >= 0 | modName.IndexOf("SET_DO_POWER_ON_VALUE") >= 0 | modName.IndexOf("CLEAR_WDT_FLAG") >= 0 | modName.IndexOf("SET_AO_SAFE") >= 0 | modName.IndexOf("SET_AO_POWER") >= 0)
+						else if (line.IndexOf("SET_DO_SAFE_VALUE") >= 0 | line.IndexOf("SET_DO_POWER_ON_VALUE") >= 0 | line.IndexOf("CLEAR_WDT_FLAG") >= 0 | line.IndexOf("SET_AO_SAFE") >= 0 | line.IndexOf("SET_AO_POWER") >= 0)
 						{
 							//do nothing
 						}
 						else
 						{
-							savedCmdList.Add(modName);
+							savedCmdList.Add(line);
 							int idx = 0;
 							// Unlike in the .dat file, the description is everything after the
 							// first '=', so a description containing '=' is kept whole. A line
 							// with no '=', or starting with '=', adds no description.
-							idx = modName.IndexOf("=");
+							idx = line.IndexOf("=");
 							if (idx > 0)
 							{
-                                string[] arr = modName.Split('=');
+                                string[] arr = line.Split('=');
                                 if(arr.Length >= 2)
                                 {
-                                    io.tempDescList.Add(modName.Substring(idx + 1).Trim());
+                                    io.tempDescList.Add(line.Substring(idx + 1).Trim());
                                 }
                                 else
                                 {
@@ -192,7 +190,7 @@ namespace DCON_Utility
 					}
 				}
 				//beginning 
-				if (modName == siteEnd)
+				if (line == sectionHeader)
 					start = 1;
 			}
 			sReader.Close();
@@ -252,8 +250,7 @@ namespace DCON_Utility
 			// Starts at 1, so the first line after "[END]" is never parsed as a module.
 			for (ii = 1; ii < modAry.Count; ii++)
 			{
-				string str = modAry[ii];
-				strLine = str;
+				strLine = modAry[ii];
 
 				// ii counts every line while Maximum counts only the long ones. Math.Min keeps
 				// Value in range, since ProgressBar throws on a value above Maximum.
@@ -296,7 +293,7 @@ namespace DCON_Utility
 							// Every branch below either keeps 0 or sets one of -2 to -5.
 							// ShowSearchIO turns that code into the node's status text.
 							tmpIO.loadCheckErrorCode = 0;
-                            tmpIO.operateMode = 1;
+                            tmpIO.operateMode = (int)FunctionMode.Setting;
 							// Stays true unless the module answers with the expected ID. This
 							// decides whether UpdateSummarize fills the live-settings list.
 							tmpIO.isOffline = true;
@@ -312,41 +309,41 @@ namespace DCON_Utility
 								currentPort = ClientPool.GetClientPort(usePort);
 								if (currentPort != null)
 								{
-									currentPort.existState = 1;
+									currentPort.existState = (int)ComPortExistance.EXIST;
 								}
 								else if (IOAPI.GetPacCOM(usePort) != null)
 								{
 									currentPort = new ClientPort(tmpIO.usePort);
 									ClientPool.AddClientPortToPool(currentPort);
 
-									currentPort.existState = 1;
+									currentPort.existState = (int)ComPortExistance.EXIST;
 								}
 								else
 								{
 									currentPort = new ClientPort(tmpIO.usePort);
 									ClientPool.AddClientPortToPool(currentPort);
-									currentPort.existState = -1;
+									currentPort.existState = (int)ComPortExistance.NOTEXIST;
 								}
 								currentPort.searchIOList.Clear();
 
 								// existState is 1 when the port opened, 0 when opening failed, and
 								// -1 when the port is not present on the device. A port marked -1
 								// is never opened.
-								if (currentPort.existState == -1)
+								if (currentPort.existState == (int)ComPortExistance.NOTEXIST)
 								{
 									//nothing to do
 								}
 								else
 								{
-									bool opendPort = currentPort.Open();
-									if (opendPort == false)
+									bool openedPort = currentPort.Open();
+									if (openedPort == false)
 									{
-											currentPort.existState = 0;
+											currentPort.existState = (int)ComPortExistance.OPENERROR;
 											currentPort.Close();
 									}
 									else
 									{
-										currentPort.existState = 1;
+										currentPort.existState = (int)ComPortExistance.EXIST;
 									}
 								}
 								prePort = tmpIO.usePort;
@@ -355,7 +352,7 @@ namespace DCON_Utility
 								this.AddCOMNode(currentPort);
 								EventCenter.OnAddCOMNode((int)tmpIO.usePort);
 							}
-							if (currentPort.existState == 1)
+							if (currentPort.existState == (int)ComPortExistance.EXIST)
 							{
 								short result = -1;
 								string climModel = string.Empty;
@@ -370,9 +367,6 @@ namespace DCON_Utility
 								}
 								else
 								{
-									climModel = string.Empty;
-									modNo = string.Empty;
-
 									tmpIO.useTimeout = 1000;
 									// The query goes through a separate CIO, so the saved settings
 									// held in tmpIO stay as loaded and are what the tree shows.
@@ -404,7 +398,7 @@ namespace DCON_Utility
 
 											tmpIO2.module.ID = climModel;
                                             tmpIO2.module.Firmware = "0";
-                                            tmpIO2.module.moduleType = 0;
+                                            tmpIO2.module.moduleType = (int)ModuleType.REMOTE_PACKAGE;
                                             tmpIO2.netAddress = -1;
 											result = 0;
                                             modNo = climModel;
@@ -443,7 +437,7 @@ namespace DCON_Utility
 									{
 										tmpIO.module.Firmware = tmpIO.module.configFirmware;
 										tmpIO.module.errID = modNo;
-										tmpIO.loadCheckErrorCode = -3;
+										tmpIO.loadCheckErrorCode = (int)LOAD_MODULE_ERROR.NOT_MATCH;
 
 										currentPort.AddIOToSearchPort(tmpIO);
 									}
@@ -453,7 +447,7 @@ namespace DCON_Utility
 
 										if (!tmpIO.module.subCOMFlag)
 										{
-											if (tmpIO.module.moduleType == 0)
+											if (tmpIO.module.moduleType == (int)ModuleType.REMOTE_PACKAGE)
 											{
 												c = 0;
 											}
@@ -474,7 +468,7 @@ namespace DCON_Utility
 								{
 									// Set which indicate the module is offline
 									tmpIO.module.Firmware = tmpIO.module.configFirmware;
-									tmpIO.loadCheckErrorCode = -2;
+									tmpIO.loadCheckErrorCode = (int)LOAD_MODULE_ERROR.NOT_FOUND;
 									currentPort.AddIOToSearchPort(tmpIO);
 								}
 							}
@@ -482,10 +476,10 @@ namespace DCON_Utility
 							{
 								// Set which indicate the module is offline
 								tmpIO.module.Firmware = tmpIO.module.configFirmware;
-								if (currentPort.existState == -1)
-									tmpIO.loadCheckErrorCode = -5;
+								if (currentPort.existState == (int)ComPortExistance.NOTEXIST)
+									tmpIO.loadCheckErrorCode = (int)LOAD_MODULE_ERROR.NOT_EXIST_COM;
 								else
-									tmpIO.loadCheckErrorCode = -4;
+									tmpIO.loadCheckErrorCode = (int)LOAD_MODULE_ERROR.NOT_OPEN;
 								currentPort.AddIOToSearchPort(tmpIO);
 							}
 							ShowSearchIO(tmpIO, 1);
@@ -524,14 +518,14 @@ namespace DCON_Utility
 			if (currentPort.backplaneCom)
 			{
 				backplanePort = currentPort.portNum;
-				if (searchedIO.module.moduleType == 0)
+				if (searchedIO.module.moduleType == (int)ModuleType.REMOTE_PACKAGE)
 				{
 					//is backplane module
 					modInfo = string.Format(":S{0:X1}:{1}:{2}:{3}:{4}", searchedIO.slotLocate, "-", "-", "-", "API");
 				}
 				else
 				{
-					modInfo = string.Format(":S{0:X1}:{1:X1}:{2}:{3}:{4}", searchedIO.slotLocate, searchedIO.useBaudrate, searchedIO.useChecksum, Var.parityFormatStr[System.Convert.ToInt32(searchedIO.parityIndex)], searchedIO.useProtocol);
+					modInfo = string.Format(":S{0:X1}:{1:X1}:{2}:{3}:{4}", searchedIO.slotLocate, searchedIO.useBaudrate, searchedIO.useChecksum, Var.parityFormatStr[searchedIO.parityIndex], searchedIO.useProtocol);
 				}
 			}
 			else if (searchedIO.module.subCOMFlag)
@@ -544,16 +538,15 @@ namespace DCON_Utility
 				// field in treeV_AfterSelect, with address and baud read as hex. Change both
 				// places together. Example: address 1 and baud 9 give ":01:9:" followed by the
 				// remaining fields.
-				modInfo = string.Format(":{0:X2}:{1:X1}:{2}:{3}:{4}", searchedIO.netAddress, searchedIO.useBaudrate, searchedIO.useChecksum, Var.parityFormatStr[System.Convert.ToInt32(searchedIO.parityIndex)], searchedIO.useProtocol);
+				modInfo = string.Format(":{0:X2}:{1:X1}:{2}:{3}:{4}", searchedIO.netAddress, searchedIO.useBaudrate, searchedIO.useChecksum, Var.parityFormatStr[searchedIO.parityIndex], searchedIO.useProtocol);
 			}
 			if (searchedIO.module.ru87K || searchedIO.module.remote8K)
 			{
 				// && binds tighter than ||, so every ru87K module takes this branch. A remote8K
 				// module takes it only when its moduleType is neither 1 nor 2.
-				if (searchedIO.module.ru87K || searchedIO.module.remote8K && searchedIO.module.moduleType != 1 && searchedIO.module.moduleType != 2)
+				if (searchedIO.module.ru87K || searchedIO.module.remote8K && searchedIO.module.moduleType != (int)ModuleType.REMOTE && searchedIO.module.moduleType != (int)ModuleType.REMOTE_PAC)
 				{
-					int i = 0;
-					i = rootNode.Nodes.Count;
+					int i = rootNode.Nodes.Count;
 					System.Windows.Forms.TreeNode rootNode2 = new System.Windows.Forms.TreeNode( );
                     int errorCode = searchedIO.loadCheckErrorCode;
 
@@ -562,19 +555,19 @@ namespace DCON_Utility
 						case 0:
 							rootNode2.Text = " -" + searchedIO.module.Aliases + modInfo + ":" + Var.msg_loadError0;
 							break;
-						case -1:
+						case (int)LOAD_MODULE_ERROR.NOT_EXIST:
 							rootNode2.Text = " -" + searchedIO.module.Aliases + modInfo + ":" + Var.msg_loadError1;
 							break;
-						case -2:
+						case (int)LOAD_MODULE_ERROR.NOT_FOUND:
 							rootNode2.Text = " -" + searchedIO.module.Aliases + modInfo + ":" + Var.msg_loadError2;
 							break;
-						case -3:
+						case (int)LOAD_MODULE_ERROR.NOT_MATCH:
 							rootNode2.Text = " -" + searchedIO.module.Aliases + modInfo + ":[" + searchedIO.module.errID + "]" + Var.msg_loadError3;
 							break;
-						case -4:
+						case (int)LOAD_MODULE_ERROR.NOT_OPEN:
 							rootNode2.Text = " -" + searchedIO.module.Aliases + modInfo + ":Port " + searchedIO.usePort.ToString() + " " + Var.msg_loadError4;
 							break;
-						case -5:
+						case (int)LOAD_MODULE_ERROR.NOT_EXIST_COM:
 							rootNode2.Text = " -" + searchedIO.module.Aliases + modInfo + ":Port " + searchedIO.usePort.ToString() + " " + Var.msg_loadError5;
 							break;
 					}
@@ -602,19 +595,19 @@ namespace DCON_Utility
 					case 0:
 						mdNode.Text = " -" + searchedIO.module.Aliases + modInfo + ":" + Var.msg_loadError0;
 						break;
-					case -1:
+					case (int)LOAD_MODULE_ERROR.NOT_EXIST:
 						mdNode.Text = " -" + searchedIO.module.Aliases + modInfo + ":" + Var.msg_loadError1;
 						break;
-					case -2:
+					case (int)LOAD_MODULE_ERROR.NOT_FOUND:
 						mdNode.Text = " -" + searchedIO.module.Aliases + modInfo + ":" + Var.msg_loadError2;
 						break;
-					case -3:
+					case (int)LOAD_MODULE_ERROR.NOT_MATCH:
 						mdNode.Text = " -" + searchedIO.module.Aliases + modInfo + ":[" + searchedIO.module.errID + "]" + Var.msg_loadError3;
 						break;
-					case -4:
+					case (int)LOAD_MODULE_ERROR.NOT_OPEN:
 						mdNode.Text = " -" + searchedIO.module.Aliases + modInfo + ":Port " + searchedIO.usePort.ToString() + " " + Var.msg_loadError4;
 						break;
-					case -5:
+					case (int)LOAD_MODULE_ERROR.NOT_EXIST_COM:
 						mdNode.Text = " -" + searchedIO.module.Aliases + modInfo + ":Port " + searchedIO.usePort.ToString() + " " + Var.msg_loadError5;
 						break;
 				}
@@ -652,16 +645,16 @@ namespace DCON_Utility
 				{
 					// A backplane port has no "Not exist" text; any state other than 1 shows as
 					// ":Open Failed".
-					if(addedClient.existState == 1)
+					if(addedClient.existState == (int)ComPortExistance.EXIST)
                         rootNode.Text = "COM" +	addedClient.portNum.ToString() + ":Backplane" ;
 					else
                         rootNode.Text = "COM" +	addedClient.portNum.ToString() + ":Backplane" + ":Open Failed";
 				}
 				else
 				{
-					if (addedClient.existState == -1)
+					if (addedClient.existState == (int)ComPortExistance.NOTEXIST)
 						rootNode.Text = "COM" + addedClient.portNum.ToString() + ":Not exist";
-					else if (addedClient.existState == 0)
+					else if (addedClient.existState == (int)ComPortExistance.OPENERROR)
 						rootNode.Text = "COM" + addedClient.portNum.ToString() + ":Open Failed";
 					else
                         rootNode.Text = "COM" + addedClient.portNum.ToString();
@@ -762,20 +755,20 @@ namespace DCON_Utility
 					}
 				}
 				string[] strArray1;
-				string str1 = "";
+				string moduleID = "";
 
 				strArray1 = modText.Split(new Char[] {':'});
 				// "(87K)" nodes of remote modules carry no settings fields to parse.
 				if (strArray1.Length < 6)
 					return;
-				str1 = strArray1[0];
-				if (str1.Substring(0,1) == "-")
+				moduleID = strArray1[0];
+				if (moduleID.Substring(0,1) == "-")
 				{
-					str1 = str1.Substring(1);
+					moduleID = moduleID.Substring(1);
 				}
 				//Search Moudle from our database by MID no.
 				LANNOTRA.CIO tmpIO = new LANNOTRA.CIO();
-				tmpIO.module.ID = str1;
+				tmpIO.module.ID = moduleID;
 				tmpIO.useInterface = 0;
 
 				// An "S" in the second field marks a slot address written by ShowSearchIO. A "-"
@@ -786,7 +779,7 @@ namespace DCON_Utility
 					tmpIO.slotLocate = System.Convert.ToInt16(strArray1[1].Substring(1),16);
 					if (strArray1[2] == "-")
 					{
-						tmpIO.module.moduleType = 0;
+						tmpIO.module.moduleType = (int)ModuleType.REMOTE_PACKAGE;
 						tmpIO.netAddress = -1;
 					}
 					else
@@ -859,15 +852,14 @@ namespace DCON_Utility
 					tmpIO.useProtocol = System.Convert.ToInt16(strArray1[5]);
 				}
 
-				bool isFound = LANNOTRA.Document.LoadModuleINI(str1, ref tmpIO);
+				bool isFound = LANNOTRA.Document.LoadModuleINI(moduleID, ref tmpIO);
 				if (isFound == true)
 				{
-					if (tmpIO.module.moduleType != 0)
+					if (tmpIO.module.moduleType != (int)ModuleType.REMOTE_PACKAGE)
 					{
 						if (tmpIO.module.ID != string.Empty)
 						{
-							int docIndex = 0;
-							docIndex = e.Node.Index;
+							int docIndex = e.Node.Index;
 							// The node's index is only used as a range check against searchIOList.
 							// The module itself is found by findSearchedIO.
 							if (docIndex >= 0 && docIndex < currentPort.searchIOList.Count)
@@ -914,8 +906,6 @@ namespace DCON_Utility
             }
 
             //1.writer offline file
-
-            i = 0;
 
 
 
@@ -973,10 +963,10 @@ namespace DCON_Utility
                                     {
                                         if (file.Length > 0)
                                         {
-                                            string str1 = string.Empty;
+                                            string indent = string.Empty;
                                             for (int j = 0; j < rt.Length; j++)
                                             {
-                                                str1 = str1 + "  ";
+                                                indent = indent + "  ";
                                             }
                                             int index = file.IndexOf("TT");
                                             int index2 = file.IndexOf("CC");
@@ -992,9 +982,9 @@ namespace DCON_Utility
                                             string FF = file.Substring(index3).Trim();
 
                                             this.AppendText(rhFile, header, Color.White, Color.Black);
-                                            this.AppendText(rhFile, str1 + " " + TT, Color.White, Color.Black);
-                                            this.AppendText(rhFile, str1 + " " + CC, Color.White, Color.Black);
-                                            this.AppendText(rhFile, str1 + " " + FF, Color.White, Color.Black);
+                                            this.AppendText(rhFile, indent + " " + TT, Color.White, Color.Black);
+                                            this.AppendText(rhFile, indent + " " + CC, Color.White, Color.Black);
+                                            this.AppendText(rhFile, indent + " " + FF, Color.White, Color.Black);
                                         }
                                         else
                                         {
@@ -1033,10 +1023,10 @@ namespace DCON_Utility
 
                                                 if (file2.Length > 0 && file4.Length > 0)
                                                 {
-                                                    string str2 = string.Empty;
+                                                    string indent = string.Empty;
                                                     for (int j = 0; j < rt.Length; j++)
                                                     {
-                                                        str2 = str2 + "  ";
+                                                        indent = indent + "  ";
                                                     }
                                                     // The saved and live first lines are split with the
                                                     // same markers and compared part by part, so only
@@ -1071,33 +1061,33 @@ namespace DCON_Utility
                                                     }
                                                     if (TT == iTT)
                                                     {
-                                                        this.AppendText(rhIO, str2 + " " + iTT, Color.White, Color.Black);
-                                                        this.AppendText(rhFile, str2 + " " + TT, Color.White, Color.Black);
+                                                        this.AppendText(rhIO, indent + " " + iTT, Color.White, Color.Black);
+                                                        this.AppendText(rhFile, indent + " " + TT, Color.White, Color.Black);
                                                     }
                                                     else
                                                     {
-                                                        this.AppendText(rhIO, ">> " + str2 + " " + iTT, Color.Yellow, Color.Black);
-                                                        this.AppendText(rhFile, ">> " + str2 + " " + TT, Color.Yellow, Color.Black);
+                                                        this.AppendText(rhIO, ">> " + indent + " " + iTT, Color.Yellow, Color.Black);
+                                                        this.AppendText(rhFile, ">> " + indent + " " + TT, Color.Yellow, Color.Black);
                                                     }
                                                     if (CC == iCC)
                                                     {
-                                                        this.AppendText(rhIO, str2 + " " + iCC, Color.White, Color.Black);
-                                                        this.AppendText(rhFile, str2 + " " + CC, Color.White, Color.Black);
+                                                        this.AppendText(rhIO, indent + " " + iCC, Color.White, Color.Black);
+                                                        this.AppendText(rhFile, indent + " " + CC, Color.White, Color.Black);
                                                     }
                                                     else
                                                     {
-                                                        this.AppendText(rhIO, ">> " + str2 + " " + iCC, Color.Yellow, Color.Black);
-                                                        this.AppendText(rhFile, ">> " + str2 + " " + CC, Color.Yellow, Color.Black);
+                                                        this.AppendText(rhIO, ">> " + indent + " " + iCC, Color.Yellow, Color.Black);
+                                                        this.AppendText(rhFile, ">> " + indent + " " + CC, Color.Yellow, Color.Black);
                                                     }
                                                     if (FF == iFF)
                                                     {
-                                                        this.AppendText(rhIO, str2 + " " + iFF, Color.White, Color.Black);
-                                                        this.AppendText(rhFile, str2 + " " + FF, Color.White, Color.Black);
+                                                        this.AppendText(rhIO, indent + " " + iFF, Color.White, Color.Black);
+                                                        this.AppendText(rhFile, indent + " " + FF, Color.White, Color.Black);
                                                     }
                                                     else
                                                     {
-                                                        this.AppendText(rhIO, ">> " + str2 + " " + iFF, Color.Yellow, Color.Black);
-                                                        this.AppendText(rhFile, ">> " + str2 + " " + FF, Color.Yellow, Color.Black);
+                                                        this.AppendText(rhIO, ">> " + indent + " " + iFF, Color.Yellow, Color.Black);
+                                                        this.AppendText(rhFile, ">> " + indent + " " + FF, Color.Yellow, Color.Black);
                                                     }
                                                 }
                                                 else if (file3 != file)
@@ -1334,8 +1324,8 @@ namespace DCON_Utility
         /// </summary>
         private void GetUIText()
         {
-            string str1 = string.Empty;
-            string str2 = string.Empty;
+            string uiName = string.Empty;
+            string uiText = string.Empty;
             try
             {
                 foreach (System.Windows.Forms.Control obj1 in Controls)
@@ -1347,9 +1337,9 @@ namespace DCON_Utility
                             System.Windows.Forms.TabControl tabCtrl = (System.Windows.Forms.TabControl)obj1;
                             for (int i = 0; i < tabCtrl.TabPages.Count; i++)
                             {
-                                str1 = tabCtrl.TabPages[i].Name.Trim();
-                                str2 = tabCtrl.TabPages[i].Text.Trim();
-                                Document.AddUITextToIO(str1, str2, gIO);
+                                uiName = tabCtrl.TabPages[i].Name.Trim();
+                                uiText = tabCtrl.TabPages[i].Text.Trim();
+                                Document.AddUITextToIO(uiName, uiText, gIO);
                                 foreach (System.Windows.Forms.Control obj2 in tabCtrl.TabPages[i].Controls)
                                 {
                                     if (!(obj2 is System.Windows.Forms.ComboBox) && !(obj2 is System.Windows.Forms.TextBox) && !(obj2 is System.Windows.Forms.NumericUpDown) && !(obj2 is System.Windows.Forms.ListBox))
@@ -1359,18 +1349,18 @@ namespace DCON_Utility
                                             System.Windows.Forms.TabControl tabCtrl2 = (System.Windows.Forms.TabControl)obj2;
                                             for (int j = 0; j < tabCtrl2.TabPages.Count; j++)
                                             {
-                                                str1 = tabCtrl2.TabPages[j].Name.Trim();
-                                                str2 = tabCtrl2.TabPages[j].Text.Trim();
-                                                Document.AddUITextToIO(str1, str2, gIO);
+                                                uiName = tabCtrl2.TabPages[j].Name.Trim();
+                                                uiText = tabCtrl2.TabPages[j].Text.Trim();
+                                                Document.AddUITextToIO(uiName, uiText, gIO);
                                                 foreach (System.Windows.Forms.Control obj3 in tabCtrl2.TabPages[j].Controls)
                                                 {
                                                     if (!(obj3 is System.Windows.Forms.ComboBox) && !(obj3 is System.Windows.Forms.TextBox) && !(obj3 is System.Windows.Forms.NumericUpDown) && !(obj3 is System.Windows.Forms.ListBox))
                                                     {
-                                                        str1 = obj3.Name.Trim();
-                                                        str2 = obj3.Text.Trim();
-                                                        if (str2 != "" && str2 != null)
+                                                        uiName = obj3.Name.Trim();
+                                                        uiText = obj3.Text.Trim();
+                                                        if (uiText != "" && uiText != null)
                                                         {
-                                                            Document.AddUITextToIO(str1, str2, gIO);
+                                                            Document.AddUITextToIO(uiName, uiText, gIO);
                                                         }
                                                     }
                                                 }
@@ -1378,11 +1368,11 @@ namespace DCON_Utility
                                         }
                                         else
                                         {
-                                                str1 = obj2.Name.Trim();
-                                                str2 = obj2.Text.Trim();
-                                                if (str2 != "" && str2 != null)
+                                                uiName = obj2.Name.Trim();
+                                                uiText = obj2.Text.Trim();
+                                                if (uiText != "" && uiText != null)
                                                 {
-                                                    Document.AddUITextToIO(str1, str2, gIO);
+                                                    Document.AddUITextToIO(uiName, uiText, gIO);
                                                 }
                                         }
                                     }
@@ -1393,11 +1383,11 @@ namespace DCON_Utility
                         {
                             if (!(obj1 is System.Windows.Forms.ListBox))
                             {
-                                    str1 = obj1.Name.Trim();
-                                    str2 = obj1.Text.Trim();
-                                    if (str2 != "" && str2 != null)
+                                    uiName = obj1.Name.Trim();
+                                    uiText = obj1.Text.Trim();
+                                    if (uiText != "" && uiText != null)
                                     {
-                                        Document.AddUITextToIO(str1, str2, gIO);
+                                        Document.AddUITextToIO(uiName, uiText, gIO);
                                     }
                             }
                         }
