@@ -133,9 +133,8 @@ namespace DCON_Utility
 			}
 
 			
-			string selectedObject3 = this.cboComport.Text;
 			string[] tsArray;
-			tsArray = selectedObject3.Split(':');
+			tsArray = this.cboComport.Text.Split(':');
 			// The entry must start with a three-letter prefix followed by the number:
 			// "COM3:Backplane" splits to "COM3", and Substring(3) gives 3. Any other form throws
 			// here.
@@ -169,9 +168,9 @@ namespace DCON_Utility
 		/// </summary>
 		private void LoadClientOption(short portIndex,bool isBackplane)
 		{
-			// The name is misleading: this holds the Enabled state. It is true for a normal port
+			// This holds the Enabled state of the option controls. It is true for a normal port
 			// and false for a backplane or XVBoard port.
-			bool disable = !isBackplane;
+			bool enableControls = !isBackplane;
 			
 			if(!clientP.opened)
 			{
@@ -206,12 +205,11 @@ namespace DCON_Utility
 						for(int i=3;i<=10;i++)
 						{
 							baudCB[i].Checked = false;
-							baudCB[i].Enabled =disable;
+							baudCB[i].Enabled =enableControls;
 						}
-						arrIndex =0 ;
 						while(arrIndex<clientP.sOption.baudrate.Count)
 						{
-							int baudindex =(int)clientP.sOption.baudrate[arrIndex];
+							int baudindex =clientP.sOption.baudrate[arrIndex];
 							// Codes below 3 have no checkbox and are ignored.
 							if(baudindex>=3)
 								baudCB[baudindex].Checked = true;
@@ -219,31 +217,31 @@ namespace DCON_Utility
 						}
 
 						check0.Checked = clientP.sOption.noChecksum;
-						check0.Enabled =disable;
+						check0.Enabled =enableControls;
 						check1.Checked = clientP.sOption.needChecksum;
-						check1.Enabled =disable;
+						check1.Enabled =enableControls;
 
 						dcon.Checked =clientP.sOption.useDCON;
-						dcon.Enabled =disable;
+						dcon.Enabled =enableControls;
 						rtu.Checked = clientP.sOption.useRTU;
-						rtu.Enabled =disable;
+						rtu.Enabled =enableControls;
 						ascii.Checked = clientP.sOption.useASCII;
-						ascii.Enabled = disable;
+						ascii.Enabled = enableControls;
 
 						n81.Checked = clientP.sOption.useN81;
-						n81.Enabled =disable;
+						n81.Enabled =enableControls;
 						n82.Checked = clientP.sOption.useN82;
-						n82.Enabled = disable;
+						n82.Enabled = enableControls;
 						e81.Checked = clientP.sOption.useEven;
-						e81.Enabled = disable;
+						e81.Enabled = enableControls;
 						o81.Checked = clientP.sOption.useOdd;
-						o81.Enabled = disable;
+						o81.Enabled = enableControls;
 					
 
 
 						ckRUAddrMode.Checked = clientP.sOption.needRUAddrMode;
 						ckLoadIOConfig.Checked = clientP.sOption.needLoadIOConfig;
-						ckRUAddrMode.Enabled=disable;
+						ckRUAddrMode.Enabled=enableControls;
 					}
 					else
 					{
@@ -292,9 +290,8 @@ namespace DCON_Utility
 			// Only a normal port takes the address range from the text boxes.
 			if(!clientP.backplaneCom&&!clientP.xvCom)
 			{
-				string selectedObject3 = this.cboComport.Text;
 				string[] tsArray;
-				tsArray = selectedObject3.Split(':');
+				tsArray = this.cboComport.Text.Split(':');
 				short portIndex = Convert.ToInt16(tsArray[0].Substring(3));
 
 				// Convert.ToInt16 throws on empty, non-numeric or out-of-range text such as
@@ -330,11 +327,11 @@ namespace DCON_Utility
 			{
                 // The start address depends on the platform code. For codes other than 1 to 5, it
                 // keeps its loaded value.
-                if(Utility.OSPlatform == 1 || Utility.OSPlatform == 5)
+                if(Utility.OSPlatform == (int)PlatformFlag.WinCE2 || Utility.OSPlatform == (int)PlatformFlag.WinCE5)
                 { 
 					clientP.sOption.startAddress = 0;
                 }
-                else if(Utility.OSPlatform == 2 || Utility.OSPlatform == 3 || Utility.OSPlatform == 4)
+                else if(Utility.OSPlatform == (int)PlatformFlag.WinCE3 || Utility.OSPlatform == (int)PlatformFlag.WinCE4 || Utility.OSPlatform == (int)PlatformFlag.WinCE4_9000)
                 {
 					clientP.sOption.startAddress = 1;
                 }
@@ -348,7 +345,7 @@ namespace DCON_Utility
 					clientP.sOption.endAddress = 1;
 					
 					clientP.sOption.baudrate.Clear();
-					clientP.sOption.baudrate.Add((short)10);
+					clientP.sOption.baudrate.Add(10);
 					
 					clientP.sOption.noChecksum = true;
 					clientP.sOption.needChecksum = false;
@@ -715,9 +712,8 @@ namespace DCON_Utility
 			//Save COM Option
 			try
 			{
-				string selectedObject3 = this.cboComport.Text;
 				string[] tsArray;
-				tsArray = selectedObject3.Split(':');
+				tsArray = this.cboComport.Text.Split(':');
 				// activePort is set before saving, so it holds the chosen port even if saving
 				// throws.
 				this.activePort = Convert.ToInt16(tsArray[0].Substring(3));
