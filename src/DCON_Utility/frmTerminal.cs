@@ -73,7 +73,7 @@ namespace DCON_Utility {
             Document.LoadToolINI(ref tIO);
             // OSPlatform 1 and 5 number slots from 0, all others from 1. Combo index 0 is slot 1
             // there, both in the list labels and in ChangeToSlot.
-            if (Utility.OSPlatform == 1 || Utility.OSPlatform == 5) {
+            if (Utility.OSPlatform == (int)PlatformFlag.WinCE2 || Utility.OSPlatform == (int)PlatformFlag.WinCE5) {
                 slotOffset = 0;
             }
             else {
@@ -476,7 +476,7 @@ namespace DCON_Utility {
         private void btnSendCmd_Click(object sender, System.EventArgs e) {
             // Hides the soft keyboard while sending. txtCmd_GotFocus shows it again.
             inputPanel1.Enabled = false;
-            bool doSendComand = false;
+            bool doSendCommand = false;
             string str = txtCmd.Text;
             if (str.Length > 0) {
                 string[] cmdStr = str.Split(' ');
@@ -485,18 +485,18 @@ namespace DCON_Utility {
                 // 00"), and the third entry one token beginning with ':' (":014600").
                 if (cboProtocol.SelectedIndex==0) {
                     if (cmdStr.Length == 1)
-                        doSendComand = true;
+                        doSendCommand = true;
                 }
                 else if (cboProtocol.SelectedIndex == 1) {
                     if (cmdStr.Length >= 3)
-                        doSendComand = true;
+                        doSendCommand = true;
                 }
                 else {
                     if (cmdStr.Length == 1 && str.Substring(0, 1) == ":")
-                        doSendComand = true;
+                        doSendCommand = true;
                 }
                 // A command in the wrong format is dropped without any message.
-                if(doSendComand) SendCmd();
+                if(doSendCommand) SendCmd();
             }
         }
 
@@ -674,8 +674,7 @@ namespace DCON_Utility {
             }
             lstCmd.Items.Clear();
             if (cboIOList.SelectedIndex != -1) {
-                string id = cboIOList.Text;
-                gIO.module.ID = id;
+                gIO.module.ID = cboIOList.Text;
                 // Refreshes gIO's command lists for the ID typed in cboIOList before the titles
                 // are read.
                 gIO.CheckProtocolSupport(ref gIO, false);
@@ -765,8 +764,7 @@ namespace DCON_Utility {
                 cboProtocol.Enabled = true;
                 txtCmd.Text = "$01M";
             }
-            short port = currCom.portNum;
-            LoadClientIO(port);
+            LoadClientIO(currCom.portNum);
         }
         
         /// <summary>
@@ -1093,7 +1091,7 @@ namespace DCON_Utility {
                 if (clientP.searchIOList.Count > 0 && ioFromClientPort && cboIOList.SelectedIndex != -1) {
                     // Looks up the combo position among the scanned modules LoadClientIO listed,
                     // those whose moduleType is not 0.
-                    currIO = clientP.searchIOList.FindAll(delegate(CIO io) { return io.module.moduleType != 0; })[cboIOList.SelectedIndex];
+                    currIO = clientP.searchIOList.FindAll(delegate(CIO io) { return io.module.moduleType != (int)ModuleType.REMOTE_PACKAGE; })[cboIOList.SelectedIndex];
                     ChangeIOParameter(currIO);
                 }
                 else {
@@ -1218,7 +1216,7 @@ namespace DCON_Utility {
                     foreach (CIO io in clientP.searchIOList) {
                         // Modules with moduleType 0 are left out of the combo but stay in
                         // searchIOList.
-                        if (io.module.moduleType != 0)
+                        if (io.module.moduleType != (int)ModuleType.REMOTE_PACKAGE)
                             cboIOList.Items.Add(io.module.Aliases);
                     }
                     CIO currIO = clientP.searchIOList[0];
