@@ -58,7 +58,6 @@ namespace DCON_Utility
             // overwrites that text.
             InitializeComponent();
             GetUIText();
-            bool langSaved = gIO.LangSaved;
             LoadUIText();
         }
 
@@ -117,7 +116,7 @@ namespace DCON_Utility
             // Every control is moved to Tahoma with its own size and style. Text boxes are
             // included, because this happens before they are skipped.
             FontStyle fStyle = FontStyle.Regular;
-            float psize = (float)12;
+            float psize = 12;
             Document.LoadUIText(ref gIO);
             int i = 0;
             try
@@ -241,7 +240,6 @@ namespace DCON_Utility
         {
             string uiName = string.Empty;
             string uiText = string.Empty;
-            string uiText2 = string.Empty;
             try
             {
                 foreach (Control ctr in Controls)

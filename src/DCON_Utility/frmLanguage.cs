@@ -88,7 +88,7 @@ namespace DCON_Utility
         /// </summary>
         private void frmLanguage_Load(object sender, EventArgs e)
         {
-            LoadLangage();
+            LoadLanguage();
             GetUIText();
             // LangSaved makes the English captions get saved only the first time. Once it is set,
             // later loads skip straight to translating.
@@ -110,9 +110,8 @@ namespace DCON_Utility
             LANNOTRA.Document.LoadUIText(ref this.gIO);
             try
             {
-                foreach (object obj2 in this.Controls)
+                foreach (Control control in this.Controls)
                 {
-                    Control control = (Control)obj2;
                     // ComboBox and TextBox are skipped because their Text is a selection or user
                     // entry, not a caption.
                     if (!(control is ComboBox) && !(control is TextBox))
@@ -139,9 +138,8 @@ namespace DCON_Utility
                                 // Only controls directly on a tab page, and on tab pages of one
                                 // nested TabControl, are visited. Children of other containers are
                                 // not reached.
-                                foreach (object obj3 in control2.TabPages[i].Controls)
+                                foreach (Control control3 in control2.TabPages[i].Controls)
                                 {
-                                    Control control3 = (Control)obj3;
                                     // Inside tab pages, NumericUpDown and ListBox are skipped as
                                     // well. At the top level, ListBox is excluded only outside the
                                     // TabControl branch.
@@ -153,9 +151,9 @@ namespace DCON_Utility
                                             for (int j = 0; j < control4.TabPages.Count; j++)
                                             {
                                                 num = 0;
-                                                foreach (string str2 in this.gIO.uiName)
+                                                foreach (string str in this.gIO.uiName)
                                                 {
-                                                    if (control4.TabPages[j].Text.Trim() == str2)
+                                                    if (control4.TabPages[j].Text.Trim() == str)
                                                     {
                                                         control4.TabPages[j].Text = this.gIO.uiValue[num];
                                                         this.preUIText.Add(this.gIO.uiValue[num]);
@@ -163,15 +161,14 @@ namespace DCON_Utility
                                                     }
                                                     num++;
                                                 }
-                                                foreach (object obj4 in control4.TabPages[j].Controls)
+                                                foreach (Control control5 in control4.TabPages[j].Controls)
                                                 {
-                                                    Control control5 = (Control)obj4;
                                                     if (!(control5 is ComboBox) && !(control5 is TextBox) && !(control5 is NumericUpDown) && !(control5 is ListBox))
                                                     {
                                                         num = 0;
-                                                        foreach (string str3 in this.gIO.uiName)
+                                                        foreach (string str in this.gIO.uiName)
                                                         {
-                                                            if (control5.Text.Trim() == str3)
+                                                            if (control5.Text.Trim() == str)
                                                             {
                                                                 control5.Text = this.gIO.uiValue[num];
                                                                 this.preUIText.Add(this.gIO.uiValue[num]);
@@ -186,9 +183,9 @@ namespace DCON_Utility
                                         else
                                         {
                                             num = 0;
-                                            foreach (string str4 in this.gIO.uiName)
+                                            foreach (string str in this.gIO.uiName)
                                             {
-                                                if (control3.Text.Trim() == str4)
+                                                if (control3.Text.Trim() == str)
                                                 {
                                                     control3.Text = this.gIO.uiValue[num];
                                                     this.preUIText.Add(this.gIO.uiValue[num]);
@@ -204,9 +201,9 @@ namespace DCON_Utility
                         else if (!(control is ListBox))
                         {
                             num = 0;
-                            foreach (string str5 in this.gIO.uiName)
+                            foreach (string str in this.gIO.uiName)
                             {
-                                if (control.Text.Trim() == str5)
+                                if (control.Text.Trim() == str)
                                 {
                                     control.Text = this.gIO.uiValue[num];
                                     this.preUIText.Add(this.gIO.uiValue[num]);
@@ -235,9 +232,8 @@ namespace DCON_Utility
             string uiValue = string.Empty;
             try
             {
-                foreach (object obj2 in this.Controls)
+                foreach (Control control in this.Controls)
                 {
-                    Control control = (Control)obj2;
                     if (!(control is ComboBox) && !(control is TextBox))
                     {
                         if (control is TabControl)
@@ -253,9 +249,8 @@ namespace DCON_Utility
                                 // Tab page titles are added even when blank. Other controls are
                                 // added only when their trimmed text is non-empty.
                                 LANNOTRA.Document.AddUITextToIO(uiName, uiValue, this.gIO);
-                                foreach (object obj3 in control2.TabPages[i].Controls)
+                                foreach (Control control3 in control2.TabPages[i].Controls)
                                 {
-                                    Control control3 = (Control)obj3;
                                     if (!(control3 is ComboBox) && !(control3 is TextBox) && !(control3 is NumericUpDown) && !(control3 is ListBox))
                                     {
                                         if (control3 is TabControl)
@@ -266,9 +261,8 @@ namespace DCON_Utility
                                                 uiName = control4.TabPages[j].Text.Trim();
                                                 uiValue = control4.TabPages[j].Text.Trim();
                                                 LANNOTRA.Document.AddUITextToIO(uiName, uiValue, this.gIO);
-                                                foreach (object obj4 in control4.TabPages[j].Controls)
+                                                foreach (Control control5 in control4.TabPages[j].Controls)
                                                 {
-                                                    Control control5 = (Control)obj4;
                                                     if (!(control5 is ComboBox) && !(control5 is TextBox) && !(control5 is NumericUpDown) && !(control5 is ListBox))
                                                     {
                                                         uiName = control5.Text.Trim();
@@ -316,7 +310,7 @@ namespace DCON_Utility
         /// Rebuilds the language list from Document.langList and selects the language named by
         /// Document.usingLang.
         /// </summary>
-        private void LoadLangage()
+        private void LoadLanguage()
         {
             this.activated = false;
             this.cboLanguage.Items.Clear();
@@ -364,9 +358,8 @@ namespace DCON_Utility
             LANNOTRA.Document.LoadUIText(ref this.gIO);
             try
             {
-                foreach (object obj2 in this.Controls)
+                foreach (Control control in this.Controls)
                 {
-                    Control control = (Control)obj2;
                     if (!(control is ComboBox) && !(control is TextBox))
                     {
                         if (control is TabControl)
@@ -389,9 +382,8 @@ namespace DCON_Utility
                                     }
                                     num++;
                                 }
-                                foreach (object obj3 in control2.TabPages[i].Controls)
+                                foreach (Control control3 in control2.TabPages[i].Controls)
                                 {
-                                    Control control3 = (Control)obj3;
                                     if (!(control3 is ComboBox) && !(control3 is TextBox) && !(control3 is NumericUpDown) && !(control3 is ListBox))
                                     {
                                         if (control3 is TabControl)
@@ -400,9 +392,9 @@ namespace DCON_Utility
                                             for (int j = 0; j < control4.TabPages.Count; j++)
                                             {
                                                 num = 0;
-                                                foreach (string str2 in this.preUIText)
+                                                foreach (string str in this.preUIText)
                                                 {
-                                                    if (control4.TabPages[j].Text.Trim() == str2)
+                                                    if (control4.TabPages[j].Text.Trim() == str)
                                                     {
                                                         control4.TabPages[j].Text = this.gIO.uiValue[num];
                                                         this.preUIText[num] = this.gIO.uiValue[num];
@@ -410,15 +402,14 @@ namespace DCON_Utility
                                                     }
                                                     num++;
                                                 }
-                                                foreach (object obj4 in control4.TabPages[j].Controls)
+                                                foreach (Control control5 in control4.TabPages[j].Controls)
                                                 {
-                                                    Control control5 = (Control)obj4;
                                                     if (!(control5 is ComboBox) && !(control5 is TextBox) && !(control5 is NumericUpDown) && !(control5 is ListBox))
                                                     {
                                                         num = 0;
-                                                        foreach (string str3 in this.preUIText)
+                                                        foreach (string str in this.preUIText)
                                                         {
-                                                            if (control5.Text.Trim() == str3)
+                                                            if (control5.Text.Trim() == str)
                                                             {
                                                                 control5.Text = this.gIO.uiValue[num];
                                                                 this.preUIText[num] = this.gIO.uiValue[num];
@@ -433,9 +424,9 @@ namespace DCON_Utility
                                         else
                                         {
                                             num = 0;
-                                            foreach (string str4 in this.preUIText)
+                                            foreach (string str in this.preUIText)
                                             {
-                                                if (control3.Text.Trim() == str4)
+                                                if (control3.Text.Trim() == str)
                                                 {
                                                     control3.Text = this.gIO.uiValue[num];
                                                     this.preUIText[num] = this.gIO.uiValue[num];
@@ -451,9 +442,9 @@ namespace DCON_Utility
                         else if (!(control is ListBox))
                         {
                             num = 0;
-                            foreach (string str5 in this.preUIText)
+                            foreach (string str in this.preUIText)
                             {
-                                if (control.Text.Trim() == str5)
+                                if (control.Text.Trim() == str)
                                 {
                                     control.Text = this.gIO.uiValue[num];
                                     this.preUIText[num] = this.gIO.uiValue[num];
@@ -472,7 +463,7 @@ namespace DCON_Utility
         }
 
         /// <summary>
-        /// Sets activated if LoadLangage left it false. Otherwise activation changes nothing.
+        /// Sets activated if LoadLanguage left it false. Otherwise activation changes nothing.
         /// </summary>
         private void frmLanguage_Activated(object sender, EventArgs e)
         {
