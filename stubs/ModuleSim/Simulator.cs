@@ -78,7 +78,7 @@ namespace ModuleSim
             {
                 foreach (Port p in ports.Values)
                 {
-                        p.Listener?.Stop();
+                    p.Listener?.Stop();
                     p.Listener = null;
                 }
                 foreach (Socket s in clients)
