@@ -200,7 +200,6 @@ namespace DCON_Utility
 		private void LoadSearchMap(string file)
 		{
 			this.Text = "Load Search Project file = " + file;
-			string sLine = string.Empty;
 
 			ushort c = 0;
 			short prePort = -1;
@@ -209,7 +208,6 @@ namespace DCON_Utility
 
 			pBar.Value = 0;
 			string strLine = string.Empty;
-			string modStr= string.Empty;
 			//load whole data map.mp into modAry Array
 			ClientPool.clientList.Clear();
 			StreamReader sReader = new StreamReader(file, System.Text.Encoding.Default);
@@ -496,7 +494,6 @@ namespace DCON_Utility
 		/// <param name="mode">0:normal;1:hight light</param>
 		private void ShowSearchIO(LANNOTRA.CIO searchedIO, int mode)
 		{
-			string strBuildText = "COM" +	searchedIO.usePort.ToString();
 			string[] nArray;
 			// Port nodes start with "COM<n>", so the port number is the first ':' field minus its
 			// first three characters. If no node matches, rootNode keeps the node found by the

@@ -109,7 +109,6 @@ namespace DCON_Utility
 				// loads its saved options into the controls.
 				this.cboComport.SelectedIndex = currentPortIndex;
 			}
-			int clientPortCount = ClientPool.clientList.Count;
 			// GetUIText must run before LoadUIText, while the controls still show their default
 			// English text.
 			GetUIText();

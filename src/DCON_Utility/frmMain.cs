@@ -2099,8 +2099,6 @@ namespace DCON_Utility
         /// </summary>
         private void AddIOToNode(CIO searchedIO)
         {
-            string calltmp = "COM" + searchedIO.usePort.ToString();
-
             // This also makes the module's port the current port.
             currentPort = ClientPool.GetClientPort(searchedIO.usePort);
 
@@ -2285,10 +2283,6 @@ namespace DCON_Utility
             string addrS = string.Empty;
 
             searchingProgressFlag = true;
-            bool n81 = option.useN81;
-            bool n82 = option.useN82;
-            bool even = option.useEven;
-            bool odd = option.useOdd;
             #region create searching status string
             // Fixed-width fields keep the status line in columns.
             statusText = ("COM:" + option.portNumber.ToString()).PadRight(10, ' ');
